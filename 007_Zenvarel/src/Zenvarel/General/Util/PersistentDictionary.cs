@@ -56,7 +56,7 @@ namespace Zenvarel.General.Util
         {
             PersistentEntry[] arr = new PersistentEntry[m_table.Count];
             m_table.Values.CopyTo(arr, 0);
-            Directory.CreateDirectory(Path.GetDirectoryName(sConfigFile));
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(sConfigFile)));
             if (File.Exists(sConfigFile))
             {
                 // This clears a read-only flag so the StreamWriter can overwrite the file.

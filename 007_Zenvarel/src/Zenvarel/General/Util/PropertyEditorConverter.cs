@@ -104,6 +104,11 @@ namespace Zenvarel.General.Util
                 return localizedDescription;
             }
 }
+
+        public override string Category
+        {
+            get { return m_sPropCat; }
+        }
         
         public override Object GetValue(object component)
         {
@@ -222,7 +227,7 @@ namespace Zenvarel.General.Util
 
         public override string Category
         {
-            get { return "VerySpecialCategory instead" + m_sPropCat; }
+            get { return m_sPropCat; }
         }
 
 
