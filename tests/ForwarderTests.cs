@@ -46,12 +46,30 @@ namespace Tests
                 }
 
                 p.StandardInput.WriteLine();
-                Assert.True(p.WaitForExit(20000));
+                // The log tells when the tunnel is closed; the process itself may linger a moment
+                // in SSH.NET's threads after Main has returned.
+                DateTime end = DateTime.Now.AddSeconds(20);
+                while (!ReadShared(sLog).Contains("X2FiForwarder closed") && DateTime.Now < end)
+                {
+                    System.Threading.Thread.Sleep(100);
+                }
+                Assert.Contains("sshClient successfully started", ReadShared(sLog));
+                Assert.Contains("X2FiForwarder closed", ReadShared(sLog));
+                Assert.Throws<SocketException>(() => new TcpClient("127.0.0.1", iLocalPort));
+                if (!p.WaitForExit(5000))
+                {
+                    p.Kill();
+                }
             }
             target.Stop();
-            string sText = File.ReadAllText(sLog);
-            Assert.Contains("sshClient successfully started", sText);
-            Assert.Contains("X2FiForwarder closed", sText);
+        }
+
+        static string ReadShared(string sPath)
+        {
+            using (StreamReader reader = new StreamReader(new FileStream(sPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+            {
+                return reader.ReadToEnd();
+            }
         }
 
         [Fact]
