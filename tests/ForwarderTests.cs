@@ -49,12 +49,12 @@ namespace Tests
                 // The log tells when the tunnel is closed; the process itself may linger a moment
                 // in SSH.NET's threads after Main has returned.
                 DateTime end = DateTime.Now.AddSeconds(20);
-                while (!ReadShared(sLog).Contains("X2FiForwarder closed") && DateTime.Now < end)
+                while (!TestSupport.ReadShared(sLog).Contains("X2FiForwarder closed") && DateTime.Now < end)
                 {
                     System.Threading.Thread.Sleep(100);
                 }
-                Assert.Contains("sshClient successfully started", ReadShared(sLog));
-                Assert.Contains("X2FiForwarder closed", ReadShared(sLog));
+                Assert.Contains("sshClient successfully started", TestSupport.ReadShared(sLog));
+                Assert.Contains("X2FiForwarder closed", TestSupport.ReadShared(sLog));
                 Assert.Throws<SocketException>(() => new TcpClient("127.0.0.1", iLocalPort));
                 if (!p.WaitForExit(5000))
                 {
@@ -62,14 +62,6 @@ namespace Tests
                 }
             }
             target.Stop();
-        }
-
-        static string ReadShared(string sPath)
-        {
-            using (StreamReader reader = new StreamReader(new FileStream(sPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
-            {
-                return reader.ReadToEnd();
-            }
         }
 
         [Fact]

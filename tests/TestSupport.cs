@@ -2,6 +2,9 @@ using System;
 using System.Diagnostics;
 using System.IO;
 
+// The tests share the files beside the test assembly and the program's singletons.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Tests
 {
     /// <summary>
@@ -15,6 +18,35 @@ namespace Tests
             string sDir = Path.Combine(Path.GetTempPath(), "zenvarel-tests", sName + "-" + Guid.NewGuid().ToString("N").Substring(0, 8));
             Directory.CreateDirectory(sDir);
             return sDir;
+        }
+
+        /// <summary>
+        /// Writes a settings file beside the test assembly, where the program reads it.
+        /// </summary>
+        public static void WriteBeside(string sFileName, string sText)
+        {
+            File.WriteAllText(Path.Combine(BinDir, sFileName), sText);
+        }
+
+        /// <summary>
+        /// Forgets the synchronizer settings read so far, as a new start of the program does.
+        /// </summary>
+        public static void ForgetSynchronizerSettings()
+        {
+            typeof(ZENVAREL.galnelin.Template.ConfigurationApp.ConfigurationApi)
+                .GetField("m_configurationApi", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                .SetValue(null, null);
+        }
+
+        /// <summary>
+        /// Reads a file that a program may still hold open for writing.
+        /// </summary>
+        public static string ReadShared(string sPath)
+        {
+            using (StreamReader reader = new StreamReader(new FileStream(sPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+            {
+                return reader.ReadToEnd();
+            }
         }
 
         public static int FreePort()

@@ -380,7 +380,7 @@ namespace ZENVAREL.galnelin.Template.Emi
             Byte[] mReceiveBuffer = new Byte[10240];
             // wait for timeout
 
-            TooTimer receiveTimeout = new TooTimer(15000);
+            Base.Timer receiveTimeout = new Base.Timer(15000);
             // The timer restarts on every chunk, so the limit applies to a pause between chunks
             // and not to the whole reply. A long reply that keeps arriving is never cut off.
             while (enoughData && (!receiveTimeout.IsTimeout()))

@@ -1,8 +1,8 @@
 using System;
 using System.IO;
 using System.Xml.Serialization;
-using ZENVAREL.galnelin.Watchdog.Logging;
-using ZENVAREL.galnelin.Watchdog.Base;
+using ZENVAREL.galnelin.Template.Logging;
+using ZENVAREL.galnelin.Template.Base;
 
 namespace ZENVAREL.galnelin.Watchdog.Configuration
 {
@@ -366,7 +366,7 @@ namespace ZENVAREL.galnelin.Watchdog.Configuration
     /// Process-wide start options kept in memory only; they are not read from or written to XML.
     /// The private constructor forces access through GetSingleton.
     /// </summary>
-    public class CfgStartOptions : WdBase
+    public class CfgStartOptions : Basis
     {
         protected Boolean m_bIncludingWebService = false;
         protected String m_sXFiPath = "";

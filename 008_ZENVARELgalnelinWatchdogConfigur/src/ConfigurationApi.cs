@@ -3,8 +3,8 @@ using System.Text;
 using System.Xml;
 using System.IO;
 using System.Xml.Serialization;
-using ZENVAREL.galnelin.Watchdog.Logging;
-using ZENVAREL.galnelin.Watchdog.Base;
+using ZENVAREL.galnelin.Template.Logging;
+using ZENVAREL.galnelin.Template.Base;
 
 namespace ZENVAREL.galnelin.Watchdog.Configuration
 {
@@ -12,7 +12,7 @@ namespace ZENVAREL.galnelin.Watchdog.Configuration
     /// Owns the configuration model and the persistence store, both loaded from XML files in the
     /// application base directory.
     /// </summary>
-    public class ConfigurationApi : WdBase
+    public class ConfigurationApi : Basis
     {
         private CfgModel            m_cfgModel;
         private CfgPersistence      m_cfgPersistence;

@@ -12,7 +12,7 @@ namespace ZENVAREL.galnelin.Template.Parts
   {
     protected string m_sFileName = null;
     protected string m_sFileNameWithoutExtension = null;
-    protected TooTimer m_timerSupervision = null;
+    protected Base.Timer m_timerSupervision = null;
 
     public PartLockSupervisionItem(string sFileName)
     {
@@ -21,7 +21,7 @@ namespace ZENVAREL.galnelin.Template.Parts
       m_sFileNameWithoutExtension = System.IO.Path.GetFileNameWithoutExtension(m_sFileName);
       // The configured lock timeout is multiplied by 1000, so 30 becomes 30000. A negative
       // configured value wraps to a very large number when cast to ulong.
-      m_timerSupervision = new TooTimer((ulong)CfgConfiguration.GetSingleton(CfgStartOptions.GetSingleton().EmsPath).GetGeneralAttributes().GetItemValue(ECfgItemId.ftpSynchronizationLockTimeout).GetAsInt() * 1000UL);
+      m_timerSupervision = new Base.Timer((ulong)CfgConfiguration.GetSingleton(CfgStartOptions.GetSingleton().EmsPath).GetGeneralAttributes().GetItemValue(ECfgItemId.ftpSynchronizationLockTimeout).GetAsInt() * 1000UL);
     }
 
     public string GetFileName()
