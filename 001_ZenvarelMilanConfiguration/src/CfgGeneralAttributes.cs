@@ -116,6 +116,8 @@ namespace Zenvarel.Milan.Configuration
             m_childs.Add(new CfgItemValue(m_tooIniFile, m_sSectionGeneral, "SYNCHRONIZER_EXCLUDE_FAILED_TIMEOUT_SEC", "300", ECfgItemId.gen_iSyncExcludeFailedTimeout));
             // The default lists nine characters, each taken literally.
             m_childs.Add(new CfgItemValue(m_tooIniFile, m_sSectionGeneral, "ALLOWED_PARTDATA_SPECIAL_CHARS", "@_#$%&.+-", ECfgItemId.gen_iAllowedPartdataSpecialChars)); // only CC300, see also TOOLS-XFI-584
+            // "1": machines synchronize unless their own ISGOODSINMODEACTIVE says otherwise.
+            m_childs.Add(new CfgItemValue(m_tooIniFile, m_sSectionGeneral, "GOODSIN_ACTIVE", "1", ECfgItemId.GOODSIN_ACTIVE));
 
         }
 

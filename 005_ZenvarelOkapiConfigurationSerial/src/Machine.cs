@@ -1,4 +1,5 @@
 using Zenvarel.Milan.Configuration;
+using ZENVAREL.galnelin.Template.Facade;
 
 namespace Zenvarel.Okapi.Configuration.SerializeModel
 {
@@ -41,7 +42,7 @@ namespace Zenvarel.Okapi.Configuration.SerializeModel
         /// </summary>
         protected bool m_machineEnabled = true;
         protected bool m_basisRequestEnabled = true;
-        protected ECfgLayer m_testEnabled = ECfgLayer.ECfgLayer_None;
+        protected ECfgLayer m_testEnabled = ECfgLayer.ECfgLayerNone;
         protected bool m_testEnabledDebug = false;
         protected string m_subSystems = "";
         protected bool ignoreMachineId = false;
