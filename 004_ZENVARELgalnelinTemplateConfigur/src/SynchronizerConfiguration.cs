@@ -60,7 +60,14 @@ namespace ZENVAREL.galnelin.Template.ConfigurationApp
             RC200,
             LC200,
             CC300,
-            RC300
+            RC300,
+            EE,
+            CC200touch,
+            CC200touch_Gen2,
+            Gatewave,
+            KM90,
+            LC150,
+            NotMoving
         }
 
         /// <summary>
@@ -124,8 +131,8 @@ namespace ZENVAREL.galnelin.Template.ConfigurationApp
 
         /// <summary>
         /// Builds one entry per ECompareType, each listing every EMachineType, so that all allowed
-        /// enum names show up in the written XML. With 4 compare types and 7 machine types this
-        /// gives 4 items of 7 machine types each. New enum members are picked up without edits
+        /// enum names show up in the written XML. With 4 compare types and 14 machine types this
+        /// gives 4 items of 14 machine types each. New enum members are picked up without edits
         /// here.
         /// </summary>
         public CfgExcludeMovingItemListComment()

@@ -8,6 +8,7 @@ using ZENVAREL.galnelin.Template.Parts;
 using ZENVAREL.galnelin.Template.Core;
 using ZENVAREL.galnelin.Template.ConfigurationApp;
 using ZENVAREL.galnelin.Template.Emi;
+using EMachineType = Zenvarel.Milan.Configuration.ECfgMachType;
 
 namespace ZENVAREL.galnelin.Template.Core
 {
@@ -246,6 +247,25 @@ namespace ZENVAREL.galnelin.Template.Core
         public string GetMachineName()
         {
             return m_cfgMachine.m_machineAttributes.GetItemValue(ECfgItemId.Machine_Name).GetAsString();
+        }
+
+        /// <summary>
+        /// True when the address answers an ICMP echo request.
+        /// </summary>
+        public bool PingOK(string sIpAddress)
+        {
+            try
+            {
+                using (System.Net.NetworkInformation.Ping ping = new System.Net.NetworkInformation.Ping())
+                {
+                    return ping.Send(sIpAddress, 1000).Status == System.Net.NetworkInformation.IPStatus.Success;
+                }
+            }
+            catch (Exception ex)
+            {
+                if (LoggingApi.IsServiceDebugEnabled()) WriteServiceLog(ESeverity.Debug, "Ping " + sIpAddress + " failed: " + ex.Message);
+                return false;
+            }
         }
 
         /// <summary>
@@ -1049,7 +1069,7 @@ namespace ZENVAREL.galnelin.Template.Core
                         try
                         {
                             string sCS = "";
-                            int iDataRecorderActive = m_corComponent.m_partsRoleDataRecorderSource.IsDataRecorderActive(ref sCS) ? 1 : 0;
+                            int iDataRecorderActive = m_corComponent.m_partsRoleDataRecorderSource.IsDataRecorderActive(out sCS) ? 1 : 0;
                             if (iDataRecorderActive == 1)
                             {
                                 m_corComponent.m_timerDataRecorderInterval.Restart();
@@ -1132,7 +1152,7 @@ namespace ZENVAREL.galnelin.Template.Core
                     // With no active file, the recorder folder is read at most once per
                     // CheckIfActive interval. Any other status, including the initial Unknown,
                     // lets every tick through to the scan-interval check below.
-                    if (m_corComponent.m_timerDataRecorderIntervalCC200_CheckIfActive.IsTimeout() || m_corComponent.m_eCC200DataRecoderActivityStatus != CfgDefines.ECC200DataRecoderActivityStatus.NoActiveFile)
+                    if (m_corComponent.m_timerDataRecorderIntervalCC200_CheckIfActive.IsTimeout() || m_corComponent.m_eCC200DataRecoderActivityStatus != CfgDefines.ECC200DataRecoderActivityStatus.Inactive)
                     {
                         m_corComponent.m_timerDataRecorderIntervalCC200_CheckIfActive.Restart();
 
@@ -1148,11 +1168,11 @@ namespace ZENVAREL.galnelin.Template.Core
                                 // GetCSVItems updates m_eCC200DataRecoderActivityStatus through
                                 // the ref argument. The branches below act on this new value, not
                                 // on the one tested above.
-                                copyPartItems = m_corComponent.m_partsRoleDataRecorderSource.GetCSVItems(ref m_corComponent.m_eCC200DataRecoderActivityStatus);
+                                copyPartItems = m_corComponent.m_partsRoleDataRecorderSource.GetCSVItems(out m_corComponent.m_eCC200DataRecoderActivityStatus);
 
                                 // Files are moved only while the active file is reported. A list
                                 // returned together with any other status is left where it is.
-                                if (m_corComponent.m_eCC200DataRecoderActivityStatus == CfgDefines.ECC200DataRecoderActivityStatus.ActiveFile)
+                                if (m_corComponent.m_eCC200DataRecoderActivityStatus == CfgDefines.ECC200DataRecoderActivityStatus.Active)
                                 {
                                     // there are two timeouts: 1. scan activity of cc200 data recoder file
                                     // 2. scan interval of datarecorders
@@ -1222,7 +1242,7 @@ namespace ZENVAREL.galnelin.Template.Core
                     // This is reached when the scan timer has not run out yet. While the file is
                     // active, the state stays here and tries again on a later tick. With no active
                     // file, it goes straight back to ScanVisible.
-                    if (m_corComponent.m_eCC200DataRecoderActivityStatus == CfgDefines.ECC200DataRecoderActivityStatus.NoActiveFile)
+                    if (m_corComponent.m_eCC200DataRecoderActivityStatus == CfgDefines.ECC200DataRecoderActivityStatus.Inactive)
                     {
                         return new CorFSMStateScanVisible(m_corComponent); // if not active, go to scan visible, to check state changes
                     }

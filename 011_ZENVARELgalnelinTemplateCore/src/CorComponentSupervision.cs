@@ -7,7 +7,6 @@ using ZENVAREL.galnelin.Template.Base;
 using ZENVAREL.galnelin.Template.Core;
 using ZENVAREL.galnelin.Template.ConfigurationApp;
 using ZENVAREL.galnelin.Template.Logging;
-using ZENVAREL.galnelin.Template.Tools;
 
 namespace ZENVAREL.galnelin.Template.Core
 {

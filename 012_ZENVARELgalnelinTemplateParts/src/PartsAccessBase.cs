@@ -236,7 +236,7 @@ namespace ZENVAREL.galnelin.Template.Parts
 
         public virtual List<PartItem> GetCSVItems(out CfgDefines.ECC200DataRecoderActivityStatus eCC200DataRecoderActivityStatus)
         {
-            eCC200DataRecoderActivityStatus = CfgDefines.ECC200DataRecoderActivityStatus.DataRecoderActive;
+            eCC200DataRecoderActivityStatus = CfgDefines.ECC200DataRecoderActivityStatus.Active;
             return null;
         }
 

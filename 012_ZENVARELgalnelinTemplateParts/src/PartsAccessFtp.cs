@@ -112,19 +112,19 @@ namespace ZENVAREL.galnelin.Template.Parts
 									return false;
 								}
 								break;
-							case CfgExcludeMovingItem.ECompareType.Equals:
+							case CfgExcludeMovingItem.ECompareType.EqualTo:
 								if (spartFileToCompare.Equals(item.Value.ToLower()) == true)
 								{
 									return false;
 								}
 								break;
-							case CfgExcludeMovingItem.ECompareType.Starts:
+							case CfgExcludeMovingItem.ECompareType.StartsWith:
 								if (spartFileToCompare.StartsWith(item.Value.ToLower()) == true)
 								{
 									return false;
 								}
 								break;
-							case CfgExcludeMovingItem.ECompareType.Ends:
+							case CfgExcludeMovingItem.ECompareType.EndsWith:
 								if (spartFileToCompare.EndsWith(item.Value.ToLower()) == true)
 								{
 									return false;
@@ -151,7 +151,7 @@ namespace ZENVAREL.galnelin.Template.Parts
 			PartDetails[] partDetailsArray = m_ftp.GetPartFilesDetails(ConfigurationApi.GetSingleton().GetMachineConfiguration(GetMachineId()).DataRecorderProperties.Extension, out eCC200DataRecoderActivityStatus);
 			foreach (PartDetails partItem in partDetailsArray)
 			{
-				parts.Add(new PartItem(partItem.GetPartFile(), partItem.GetDateTime(), (ECfgMachType)m_machineAttributes.GetItemValue(ECfgItemId.eMachType).GetAsInt(), partItem.IsSyncLockFile(), ConfigurationApi.GetSingleton().GetMachineConfiguration(GetMachineId()).DataRecorderProperties.Extension, partItem.IsHasTagChanged()));
+				parts.Add(new PartItem(partItem.GetPartFile(), partItem.GetDateTime(), (ECfgMachType)m_machineAttributes.GetItemValue(ECfgItemId.eMachType).GetAsInt(), partItem.IsSyncLockFile(), ConfigurationApi.GetSingleton().GetMachineConfiguration(GetMachineId()).DataRecorderProperties.Extension, partItem.IsHasTagChanged(), partItem.GetFileSize()));
 			}
 			return parts;
 		}
@@ -175,7 +175,7 @@ namespace ZENVAREL.galnelin.Template.Parts
 				// Only parts that pass the exclusion rules and are erasable are listed.
 				if (movePartItemAllowed(partItem) == true && partItem.IsErasable() == true)
 				{
-					parts.Add(new PartItem(partItem.GetPartFile(), partItem.GetDateTime(), (ECfgMachType)m_machineAttributes.GetItemValue(ECfgItemId.eMachType).GetAsInt(), partItem.IsSyncLockFile(), "", partItem.IsHasTagChanged()));
+					parts.Add(new PartItem(partItem.GetPartFile(), partItem.GetDateTime(), (ECfgMachType)m_machineAttributes.GetItemValue(ECfgItemId.eMachType).GetAsInt(), partItem.IsSyncLockFile(), "", partItem.IsHasTagChanged(), partItem.GetFileSize()));
 				}
 			}
 			return parts;

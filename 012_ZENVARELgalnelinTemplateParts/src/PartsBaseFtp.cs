@@ -1,5 +1,4 @@
 using Zenvarel.Milan.Configuration;
-using Zenvarel.Milan.Logging;
 using Zenvarel.Milan.Tools;
 using ZENVAREL.galnelin.Template.ConfigurationApp;
 using System;

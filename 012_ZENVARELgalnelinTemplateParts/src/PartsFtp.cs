@@ -1,7 +1,6 @@
 using Zenvarel.Milan.Configuration;
 
 using ZENVAREL.galnelin.Template.Base;
-using ZENVAREL.galnelin.Template.Configuration;
 using ZENVAREL.galnelin.Template.ConfigurationApp;
 using ZENVAREL.galnelin.Template.Logging;
 
@@ -128,7 +127,7 @@ namespace ZENVAREL.galnelin.Template.Parts
         /// </summary>
         public override PartDetails[] GetPartFilesDetails(string sSpecialExt, out CfgDefines.ECC200DataRecoderActivityStatus eCC200DataRecoderActivityStatus)
         {
-            eCC200DataRecoderActivityStatus = CfgDefines.ECC200DataRecoderActivityStatus.UNKNOWN;
+            eCC200DataRecoderActivityStatus = CfgDefines.ECC200DataRecoderActivityStatus.Unknown;
             List<PartDetails> partDetails = new List<PartDetails>();
 
             FtpWebRequest reqFTP = null;
@@ -156,11 +155,11 @@ namespace ZENVAREL.galnelin.Template.Parts
 
                             // Once RUNNING is set, the remaining lines are not checked again for
                             // the active file name.
-                            if (eCC200DataRecoderActivityStatus == CfgDefines.ECC200DataRecoderActivityStatus.UNKNOWN)
+                            if (eCC200DataRecoderActivityStatus == CfgDefines.ECC200DataRecoderActivityStatus.Unknown)
                             {
                                 if (line.Contains(m_sCC200DataRecorderActiveFileName))
                                 {
-                                    eCC200DataRecoderActivityStatus = CfgDefines.ECC200DataRecoderActivityStatus.RUNNING;
+                                    eCC200DataRecoderActivityStatus = CfgDefines.ECC200DataRecoderActivityStatus.Active;
                                 }
                             }
 

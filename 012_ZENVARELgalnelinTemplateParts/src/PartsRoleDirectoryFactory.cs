@@ -1,7 +1,6 @@
 using Zenvarel.Milan.Configuration;
 using Zenvarel.Milan.Tools;
 
-using ZENVAREL.galnelin.Template.Configuration;
 
 using ZENVAREL.galnelin.Template.Emi;
 

@@ -128,7 +128,7 @@ namespace ZENVAREL.galnelin.Template.Parts
         public override PartDetails[]
             GetPartFilesDetails(string sSpecialExt, out CfgDefines.ECC200DataRecoderActivityStatus eCC200DataRecoderActivityStatus)
         {
-            eCC200DataRecoderActivityStatus = CfgDefines.ECC200DataRecoderActivityStatus.E_UNKNOWN;
+            eCC200DataRecoderActivityStatus = CfgDefines.ECC200DataRecoderActivityStatus.Unknown;
 
             System.Collections.Generic.List<PartDetails> lsRet = new System.Collections.Generic.List<PartDetails>();
 

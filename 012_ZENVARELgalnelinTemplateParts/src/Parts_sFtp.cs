@@ -154,7 +154,7 @@ namespace ZENVAREL.galnelin.Template.Parts
 
         public override PartDetails[] GetPartFilesDetails(string sSpecialExt, out CfgDefines.ECC200DataRecoderActivityStatus eCC200DataRecoderActivityStatus)
         {
-            eCC200DataRecoderActivityStatus = CfgDefines.ECC200DataRecoderActivityStatus.E_UNKNOWN;
+            eCC200DataRecoderActivityStatus = CfgDefines.ECC200DataRecoderActivityStatus.Unknown;
 
             List<PartDetails> lsRet = new List<PartDetails>();
 
