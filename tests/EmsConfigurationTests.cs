@@ -12,7 +12,7 @@ namespace Tests
         /// <summary>
         /// A copy of the sample EMS folder that ships with the program.
         /// </summary>
-        static string CopySampleEms(string sName)
+        public static string CopySampleEms(string sName)
         {
             string sEms = TestSupport.NewDir(sName);
             foreach (string sFile in Directory.GetFiles(Path.Combine(TestSupport.BinDir, "..", "..", "..", "..", "samples", "ems")))
@@ -52,7 +52,7 @@ namespace Tests
             Assert.True(File.Exists(Path.Combine(sEms, "gateway.ini")));
 
             CfgGeneralAttributes general = cfg.GetGeneralAttributes();
-            Assert.Equal("PARTS", general.GetItemValue(ECfgItemId.EM_FOLDER_SYNC).GetAsString());
+            Assert.Equal("SYNC", general.GetItemValue(ECfgItemId.EM_FOLDER_SYNC).GetAsString());
             Assert.Equal("@_#$%&.+-", general.GetItemValue(ECfgItemId.LMIP_AllowedPartdataSpecialChars).GetAsString());
             Assert.Equal("ExcludeSync", general.GetItemValue(ECfgItemId.ftpSynchronizationLockExtension).GetAsString());
             Assert.Equal(300, general.GetItemValue(ECfgItemId.ftpSynchronizationLockTimeout).GetAsInt());

@@ -23,7 +23,7 @@ namespace ZENVAREL.galnelin.Template.Parts
             
             // Quarantine is always reached over SMB, the destination side that Smb2Smb and Ftp2Smb
             // moves expect.
-            m_partsAccess = PartsAccessFactory.createPartsAccessAdmin(emiClient, machineAttributes, portAttributes, sMachinePath, m_sRoleName, m_sPathName, PartsAccessFactory.PossibleFileAccessProtocol.Smb);
+            m_partsAccess = PartsAccessFactory.createPartsAccessAdmin(emiClient, machineAttributes, portAttributes, sMachinePath, m_sRoleName, m_sPartsPath, PartsAccessFactory.PossibleFileAccessProtocol.Smb);
         }
 
         public override string GetVersion()

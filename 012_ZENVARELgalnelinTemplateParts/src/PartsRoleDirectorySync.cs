@@ -48,7 +48,7 @@ namespace ZENVAREL.galnelin.Template.Parts
 
           
 
-            m_partsAccess = PartsAccessFactory.createPartsAccessAdmin(emiClient, machineAttributes, portAttributes, sMachinePath, m_sRoleName, m_sPathName, PartsAccessFactory.PossibleFileAccessProtocol.Ftp);
+            m_partsAccess = PartsAccessFactory.createPartsAccessAdmin(emiClient, machineAttributes, portAttributes, sMachinePath, m_sRoleName, m_sPartsPath, PartsAccessFactory.PossibleFileAccessProtocol.Ftp);
         }
 
         public override bool IsAccessAvailable()

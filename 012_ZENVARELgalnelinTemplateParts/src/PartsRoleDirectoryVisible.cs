@@ -22,7 +22,7 @@ namespace ZENVAREL.galnelin.Template.Parts
             m_sPartsPath = Path.Combine(sMachinePath, ConfigurationApi.GetSingleton().GetMachineConfiguration(machineAttributes.GetMachineId()).DirectoryRolesMapping.Visible);
             Directory.CreateDirectory(m_sPartsPath);
 
-            m_partsAccess = PartsAccessFactory.createPartsAccessAdmin(emiClient, machineAttributes, portAttributes, sMachinePath, m_sRoleName, m_sPathName, PartsAccessFactory.PossibleFileAccessProtocol.Smb);
+            m_partsAccess = PartsAccessFactory.createPartsAccessAdmin(emiClient, machineAttributes, portAttributes, sMachinePath, m_sRoleName, m_sPartsPath, PartsAccessFactory.PossibleFileAccessProtocol.Smb);
         }
 
         /// <summary>

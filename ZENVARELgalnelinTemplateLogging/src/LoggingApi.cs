@@ -77,7 +77,7 @@ namespace ZENVAREL.galnelin.Template.Logging
             entry.State = sState;
             entry.Text = sText;
             log.Logger.Log(typeof(LoggingApi), severity == ESeverity.eEMIDEBUG ? Level.Emergency : level,
-                string.Format("{0,-7} {1} | {2} | {3} | {4} | {5}", severity, sMachine, sComponent, sType, sState, sText), null);
+                string.Format("{0,-8} {1} | {2} | {3} | {4} | {5}", severity == ESeverity.eEMIDEBUG ? "EMIDEBUG" : level.Name, sMachine, sComponent, sType, sState, sText), null);
             ILogListener[] listeners;
             lock (m_listeners)
             {

@@ -1,0 +1,187 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using Xunit;
+using Zenvarel.Milan.Configuration;
+using ZENVAREL.galnelin.Template.ConfigurationApp;
+using ZENVAREL.galnelin.Template.Core;
+
+namespace Tests
+{
+    /// <summary>
+    /// The core run in this process on one EMS folder, a copy of the sample: the supervision
+    /// component is one per process and keeps the EMS folder of its first start.
+    /// </summary>
+    public class CoreTests
+    {
+        /// <summary>
+        /// Synchronizer settings with short times, so that a test sees the machine work within
+        /// seconds.
+        /// </summary>
+        public const string FAST_SETTINGS =
+            "<CfgModel><Machines><CfgModelMachine><MachineId>MachineIdAll</MachineId>" +
+            "<General><StartupWaitTime_sec>1</StartupWaitTime_sec></General>" +
+            "<PerformanceTuning><ComponentTimeSlice_ms>20</ComponentTimeSlice_ms><ComponentTickSolution_ms>100</ComponentTickSolution_ms></PerformanceTuning>" +
+            "<ApplicationTiming><WaitStart_sec>1</WaitStart_sec><PartScanInterval_sec>1</PartScanInterval_sec><PingInterval_sec>1</PingInterval_sec>" +
+            "<PingFailedIndicatorLimit>2</PingFailedIndicatorLimit><SupervisionItemsScanInterval_sec>1</SupervisionItemsScanInterval_sec>" +
+            "<SupervisionItemsKeepAliveTimeout_sec>3</SupervisionItemsKeepAliveTimeout_sec><SupervisionItemsKeepAliveTriggerInterval_sec>1</SupervisionItemsKeepAliveTriggerInterval_sec></ApplicationTiming>" +
+            "</CfgModelMachine></Machines></CfgModel>";
+
+        static string m_sEms;
+
+        public static void WaitFor(Func<bool> condition, int iSeconds, string sWhat)
+        {
+            DateTime end = DateTime.Now.AddSeconds(iSeconds);
+            while (!condition())
+            {
+                if (DateTime.Now > end)
+                {
+                    throw new TimeoutException(sWhat);
+                }
+                Thread.Sleep(200);
+            }
+        }
+
+        static CorComponentSystem StartCore()
+        {
+            TestSupport.WriteBeside("SynchronizerConfiguration.xml", FAST_SETTINGS);
+            TestSupport.ForgetSynchronizerSettings();
+            if (m_sEms == null)
+            {
+                m_sEms = EmsConfigurationTests.CopySampleEms("core");
+            }
+            CfgStartOptions.GetSingleton().EmsPath = m_sEms;
+            CfgStartOptions.GetSingleton().StationId = "1";
+            CorComponentSystem system = new CorComponentSystem("V1.00.00");
+            system.StartThread();
+            WaitFor(() => system.IsThreadStarted(), 20, "core started");
+            return system;
+        }
+
+        static void StopCore(CorComponentSystem system)
+        {
+            system.StopThread();
+            WaitFor(() => system.IsThreadStopped(), 20, "core stopped");
+        }
+
+        static string Machine(params string[] saParts)
+        {
+            return Path.Combine(Path.Combine(m_sEms, "machines", "M1"), Path.Combine(saParts));
+        }
+
+        [Fact]
+        public void KeepsPartDataInStepOverLocalFolders()
+        {
+            CorComponentSystem system = StartCore();
+            try
+            {
+                Directory.CreateDirectory(Machine("VISIBLE", "Mould1"));
+                File.WriteAllText(Machine("VISIBLE", "Mould1", "Mould1.dat"), "set 1");
+                WaitFor(() => File.Exists(Machine("SYNC", "Mould1", "Mould1.dat")), 30, "part set copied to Sync");
+                Assert.Equal("set 1", File.ReadAllText(Machine("SYNC", "Mould1", "Mould1.dat")));
+
+                File.WriteAllText(Machine("VISIBLE", "Mould1", "Mould1.dat"), "set 2");
+                Directory.SetLastWriteTime(Machine("VISIBLE", "Mould1"), DateTime.Now.AddMinutes(1));
+                WaitFor(() => File.ReadAllText(Machine("SYNC", "Mould1", "Mould1.dat")) == "set 2", 30, "changed part set copied again");
+
+                Directory.Delete(Machine("VISIBLE", "Mould1"), true);
+                WaitFor(() => !Directory.Exists(Machine("SYNC", "Mould1")), 30, "removed part set removed from Sync");
+
+                // A set in Sync that did not come from Visible does not belong there.
+                Directory.CreateDirectory(Machine("SYNC", "Stray"));
+                File.WriteAllText(Machine("SYNC", "Stray", "Stray.dat"), "foreign");
+                WaitFor(() => File.Exists(Machine("PARTS", "Stray", "Stray.dat")), 30, "stray set moved to quarantine");
+                Assert.False(Directory.Exists(Machine("SYNC", "Stray")));
+            }
+            finally
+            {
+                StopCore(system);
+            }
+        }
+
+        [Fact]
+        public void AliveFileIsWrittenUntilAnItemMissesItsKeepAlive()
+        {
+            CorComponentSystem system = StartCore();
+            try
+            {
+                string sAlive = Path.Combine(m_sEms, "SynchronizerAlive.txt");
+                DateTime start = DateTime.Now;
+                WaitFor(() => File.Exists(sAlive) && File.GetLastWriteTime(sAlive) > start.AddSeconds(1), 20, "alive file rewritten");
+
+                CorComponentSupervision.GetSingleton().RegisterSupervisionItem("Test_Silent");
+                CorComponentSupervision.GetSingleton().ActivateSupervisonItem("Test_Silent", true);
+                // It fails from the third scan after its keep-alive timeout (3 s).
+                Thread.Sleep(8000);
+                DateTime stale = File.GetLastWriteTime(sAlive);
+                Thread.Sleep(3000);
+                Assert.Equal(stale, File.GetLastWriteTime(sAlive));
+            }
+            finally
+            {
+                CorComponentSupervision.GetSingleton().UnregisterSupervisonItem("Test_Silent");
+                StopCore(system);
+            }
+        }
+
+        static void Iptables(string sAction)
+        {
+            using (Process p = Process.Start(new ProcessStartInfo("iptables", sAction + " OUTPUT -d 127.0.0.9 -p icmp -j DROP") { UseShellExecute = false }))
+            {
+                p.WaitForExit();
+            }
+        }
+
+        [Fact]
+        public void MachineGoesOfflineWithoutPingAndComesBack()
+        {
+            CorComponentSystem system = StartCore();
+            CfgItemValue address = ((CfgPortAttributes)CfgConfiguration.GetSingleton(m_sEms).GetPortDictionary().GetChilds()[0]).GetItemValue(ECfgItemId.ip_address);
+            try
+            {
+                WaitFor(() => system.GetMachinesStatusOverview()[0].GetStatusText().StartsWith("Scan"), 20, "machine scanning");
+                // 127.0.0.9 is a loopback address whose echo requests are dropped here.
+                Iptables("-I");
+                address.SetAsString("127.0.0.9");
+                WaitFor(() => system.GetMachinesStatusOverview()[0].GetStatusText() == "Offline", 30, "machine offline");
+                Iptables("-D");
+                WaitFor(() => system.GetMachinesStatusOverview()[0].GetStatusText() != "Offline", 30, "machine back online");
+            }
+            finally
+            {
+                Iptables("-D");
+                address.SetAsString("127.0.0.1");
+                StopCore(system);
+            }
+        }
+
+        [Fact]
+        public void StatusDescribesTheMachineAndTheCoreRestarts()
+        {
+            CorComponentSystem system = StartCore();
+            WaitFor(() => system.GetFirstMachineId() == "M1", 20, "machine started");
+            Assert.Equal("", system.GetNextMachineId());
+            Assert.Equal("Press 1", system.GetMachineName("M1"));
+            Assert.Equal("Unknown", system.GetMachineName("M9"));
+            CorStatus[] states = system.GetMachineStates();
+            Assert.Single(states);
+            Assert.Equal("M1", states[0].m_sMachineId);
+            Assert.Single(system.GetSystemsStatusOverview());
+            Assert.Equal("M1", system.GetMachinesStatusOverview()[0].GetDescription());
+
+            StopCore(system);
+            Assert.Equal("", system.GetFirstMachineId());
+            system.StartThread();
+            try
+            {
+                WaitFor(() => system.GetFirstMachineId() == "M1", 20, "machine started again");
+                WaitFor(() => system.GetMachinesStatusOverview()[0].GetStatusText().StartsWith("Scan"), 20, "machine scanning again");
+            }
+            finally
+            {
+                StopCore(system);
+            }
+        }
+    }
+}
