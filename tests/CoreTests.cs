@@ -28,18 +28,32 @@ namespace Tests
             "<SupervisionItemsKeepAliveTimeout_sec>3</SupervisionItemsKeepAliveTimeout_sec><SupervisionItemsKeepAliveTriggerInterval_sec>1</SupervisionItemsKeepAliveTriggerInterval_sec></ApplicationTiming>" +
             "</CfgModelMachine></Machines></CfgModel>";
 
+        /// <summary>
+        /// FAST_SETTINGS on the given EMS folder and station 1, with a daily restart window that
+        /// began this minute.
+        /// </summary>
+        public static string RestartWindowSettings(string sEms)
+        {
+            DateTime now = DateTime.Now;
+            return FAST_SETTINGS.Replace("<General>", "<General><EmsRoot>" + sEms + "</EmsRoot><StationId>1</StationId>").Replace("</ApplicationTiming>",
+                "</ApplicationTiming><TimingRestartSynchronizer><Hours>" + now.Hour + "</Hours><Minutes>" + now.Minute +
+                "</Minutes><SampleRate_sec>1</SampleRate_sec><TimeSpan_sec>180</TimeSpan_sec></TimingRestartSynchronizer>");
+        }
+
         static string m_sEms;
 
-        public static void WaitFor(Func<bool> condition, int iSeconds, string sWhat)
+        /// <summary>
+        /// The EMS folder of every core started in this process.
+        /// </summary>
+        public static string Ems
         {
-            DateTime end = DateTime.Now.AddSeconds(iSeconds);
-            while (!condition())
+            get
             {
-                if (DateTime.Now > end)
+                if (m_sEms == null)
                 {
-                    throw new TimeoutException(sWhat);
+                    m_sEms = EmsConfigurationTests.CopySampleEms("core");
                 }
-                Thread.Sleep(200);
+                return m_sEms;
             }
         }
 
@@ -47,22 +61,18 @@ namespace Tests
         {
             TestSupport.WriteBeside("SynchronizerConfiguration.xml", FAST_SETTINGS);
             TestSupport.ForgetSynchronizerSettings();
-            if (m_sEms == null)
-            {
-                m_sEms = EmsConfigurationTests.CopySampleEms("core");
-            }
-            CfgStartOptions.GetSingleton().EmsPath = m_sEms;
+            CfgStartOptions.GetSingleton().EmsPath = Ems;
             CfgStartOptions.GetSingleton().StationId = "1";
             CorComponentSystem system = new CorComponentSystem("V1.00.00");
             system.StartThread();
-            WaitFor(() => system.IsThreadStarted(), 20, "core started");
+            TestSupport.WaitFor(() => system.IsThreadStarted(), 20, "core started");
             return system;
         }
 
         static void StopCore(CorComponentSystem system)
         {
             system.StopThread();
-            WaitFor(() => system.IsThreadStopped(), 20, "core stopped");
+            TestSupport.WaitFor(() => system.IsThreadStopped(), 20, "core stopped");
         }
 
         static string Machine(params string[] saParts)
@@ -78,20 +88,20 @@ namespace Tests
             {
                 Directory.CreateDirectory(Machine("VISIBLE", "Mould1"));
                 File.WriteAllText(Machine("VISIBLE", "Mould1", "Mould1.dat"), "set 1");
-                WaitFor(() => File.Exists(Machine("SYNC", "Mould1", "Mould1.dat")), 30, "part set copied to Sync");
+                TestSupport.WaitFor(() => File.Exists(Machine("SYNC", "Mould1", "Mould1.dat")), 30, "part set copied to Sync");
                 Assert.Equal("set 1", File.ReadAllText(Machine("SYNC", "Mould1", "Mould1.dat")));
 
                 File.WriteAllText(Machine("VISIBLE", "Mould1", "Mould1.dat"), "set 2");
                 Directory.SetLastWriteTime(Machine("VISIBLE", "Mould1"), DateTime.Now.AddMinutes(1));
-                WaitFor(() => File.ReadAllText(Machine("SYNC", "Mould1", "Mould1.dat")) == "set 2", 30, "changed part set copied again");
+                TestSupport.WaitFor(() => File.ReadAllText(Machine("SYNC", "Mould1", "Mould1.dat")) == "set 2", 30, "changed part set copied again");
 
                 Directory.Delete(Machine("VISIBLE", "Mould1"), true);
-                WaitFor(() => !Directory.Exists(Machine("SYNC", "Mould1")), 30, "removed part set removed from Sync");
+                TestSupport.WaitFor(() => !Directory.Exists(Machine("SYNC", "Mould1")), 30, "removed part set removed from Sync");
 
                 // A set in Sync that did not come from Visible does not belong there.
                 Directory.CreateDirectory(Machine("SYNC", "Stray"));
                 File.WriteAllText(Machine("SYNC", "Stray", "Stray.dat"), "foreign");
-                WaitFor(() => File.Exists(Machine("PARTS", "Stray", "Stray.dat")), 30, "stray set moved to quarantine");
+                TestSupport.WaitFor(() => File.Exists(Machine("PARTS", "Stray", "Stray.dat")), 30, "stray set moved to quarantine");
                 Assert.False(Directory.Exists(Machine("SYNC", "Stray")));
             }
             finally
@@ -108,7 +118,7 @@ namespace Tests
             {
                 string sAlive = Path.Combine(m_sEms, "SynchronizerAlive.txt");
                 DateTime start = DateTime.Now;
-                WaitFor(() => File.Exists(sAlive) && File.GetLastWriteTime(sAlive) > start.AddSeconds(1), 20, "alive file rewritten");
+                TestSupport.WaitFor(() => File.Exists(sAlive) && File.GetLastWriteTime(sAlive) > start.AddSeconds(1), 20, "alive file rewritten");
 
                 CorComponentSupervision.GetSingleton().RegisterSupervisionItem("Test_Silent");
                 CorComponentSupervision.GetSingleton().ActivateSupervisonItem("Test_Silent", true);
@@ -140,13 +150,13 @@ namespace Tests
             CfgItemValue address = ((CfgPortAttributes)CfgConfiguration.GetSingleton(m_sEms).GetPortDictionary().GetChilds()[0]).GetItemValue(ECfgItemId.ip_address);
             try
             {
-                WaitFor(() => system.GetMachinesStatusOverview()[0].GetStatusText().StartsWith("Scan"), 20, "machine scanning");
+                TestSupport.WaitFor(() => system.GetMachinesStatusOverview()[0].GetStatusText().StartsWith("Scan"), 20, "machine scanning");
                 // 127.0.0.9 is a loopback address whose echo requests are dropped here.
                 Iptables("-I");
                 address.SetAsString("127.0.0.9");
-                WaitFor(() => system.GetMachinesStatusOverview()[0].GetStatusText() == "Offline", 30, "machine offline");
+                TestSupport.WaitFor(() => system.GetMachinesStatusOverview()[0].GetStatusText() == "Offline", 30, "machine offline");
                 Iptables("-D");
-                WaitFor(() => system.GetMachinesStatusOverview()[0].GetStatusText() != "Offline", 30, "machine back online");
+                TestSupport.WaitFor(() => system.GetMachinesStatusOverview()[0].GetStatusText() != "Offline", 30, "machine back online");
             }
             finally
             {
@@ -160,7 +170,7 @@ namespace Tests
         public void StatusDescribesTheMachineAndTheCoreRestarts()
         {
             CorComponentSystem system = StartCore();
-            WaitFor(() => system.GetFirstMachineId() == "M1", 20, "machine started");
+            TestSupport.WaitFor(() => system.GetFirstMachineId() == "M1", 20, "machine started");
             Assert.Equal("", system.GetNextMachineId());
             Assert.Equal("Press 1", system.GetMachineName("M1"));
             Assert.Equal("Unknown", system.GetMachineName("M9"));
@@ -175,8 +185,8 @@ namespace Tests
             system.StartThread();
             try
             {
-                WaitFor(() => system.GetFirstMachineId() == "M1", 20, "machine started again");
-                WaitFor(() => system.GetMachinesStatusOverview()[0].GetStatusText().StartsWith("Scan"), 20, "machine scanning again");
+                TestSupport.WaitFor(() => system.GetFirstMachineId() == "M1", 20, "machine started again");
+                TestSupport.WaitFor(() => system.GetMachinesStatusOverview()[0].GetStatusText().StartsWith("Scan"), 20, "machine scanning again");
             }
             finally
             {

@@ -20,15 +20,10 @@ namespace Tests
             int iLocalPort = TestSupport.FreePort();
             string sLog = Path.Combine(TestSupport.BinDir, "X2FiForwarder" + iLocalPort + ".log");
             File.Delete(sLog);
-            using (Process p = TestSupport.StartMono("X2FiForwarder.exe", "x2fitest 127.0.0.1 " + iLocalPort + " localhost " + iTargetPort))
+            using (MonoProgram p = new MonoProgram("X2FiForwarder.exe", "x2fitest 127.0.0.1 " + iLocalPort + " localhost " + iTargetPort))
             {
-                p.StandardInput.WriteLine("x2fi-Test1");
-                p.StandardInput.Flush();
-                string sLine;
-                while ((sLine = p.StandardOutput.ReadLine()) != null && !sLine.Contains("sshClient successfully started"))
-                {
-                }
-                Assert.NotNull(sLine);
+                p.WriteLine("x2fi-Test1");
+                p.WaitForLine("sshClient successfully started", 30);
 
                 using (TcpClient client = new TcpClient("127.0.0.1", iLocalPort))
                 {
@@ -45,21 +40,12 @@ namespace Tests
                     }
                 }
 
-                p.StandardInput.WriteLine();
+                p.WriteLine("");
                 // The log tells when the tunnel is closed; the process itself may linger a moment
                 // in SSH.NET's threads after Main has returned.
-                DateTime end = DateTime.Now.AddSeconds(20);
-                while (!TestSupport.ReadShared(sLog).Contains("X2FiForwarder closed") && DateTime.Now < end)
-                {
-                    System.Threading.Thread.Sleep(100);
-                }
+                TestSupport.WaitFor(() => TestSupport.ReadShared(sLog).Contains("X2FiForwarder closed"), 20, "tunnel closed");
                 Assert.Contains("sshClient successfully started", TestSupport.ReadShared(sLog));
-                Assert.Contains("X2FiForwarder closed", TestSupport.ReadShared(sLog));
                 Assert.Throws<SocketException>(() => new TcpClient("127.0.0.1", iLocalPort));
-                if (!p.WaitForExit(5000))
-                {
-                    p.Kill();
-                }
             }
             target.Stop();
         }
@@ -69,9 +55,9 @@ namespace Tests
         {
             string sLog = Path.Combine(TestSupport.BinDir, "X2FiForwarder4711.log");
             File.Delete(sLog);
-            using (Process p = TestSupport.StartMono("X2FiForwarder.exe", "x2fitest 127.0.0.1 4711"))
+            using (MonoProgram p = new MonoProgram("X2FiForwarder.exe", "x2fitest 127.0.0.1 4711"))
             {
-                Assert.True(p.WaitForExit(20000));
+                Assert.True(p.m_process.WaitForExit(20000));
             }
             string sText = File.ReadAllText(sLog);
             Assert.Contains("Wrong number of arguments", sText);

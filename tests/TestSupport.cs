@@ -49,6 +49,22 @@ namespace Tests
             }
         }
 
+        /// <summary>
+        /// Polls the condition until it holds; throws after the given time.
+        /// </summary>
+        public static void WaitFor(Func<bool> condition, int iSeconds, string sWhat)
+        {
+            DateTime end = DateTime.Now.AddSeconds(iSeconds);
+            while (!condition())
+            {
+                if (DateTime.Now > end)
+                {
+                    throw new TimeoutException(sWhat);
+                }
+                System.Threading.Thread.Sleep(200);
+            }
+        }
+
         public static int FreePort()
         {
             System.Net.Sockets.TcpListener l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
@@ -79,18 +95,55 @@ namespace Tests
             }
         }
 
-        /// <summary>
-        /// Starts a program of the build under Mono with MONO_IOMAP=all, its standard streams
-        /// redirected.
-        /// </summary>
-        public static Process StartMono(string sExe, string sArgs)
+    }
+
+    /// <summary>
+    /// A program of the build started under Mono with MONO_IOMAP=all, as the README starts it;
+    /// its standard input is open and every line it prints is collected.
+    /// </summary>
+    class MonoProgram : IDisposable
+    {
+        public readonly Process m_process;
+        private readonly System.Collections.Generic.List<string> m_lines = new System.Collections.Generic.List<string>();
+
+        public MonoProgram(string sExe, string sArgs)
         {
-            ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + Path.Combine(BinDir, sExe) + "\" " + sArgs);
+            ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + Path.Combine(TestSupport.BinDir, sExe) + "\" " + sArgs);
             psi.UseShellExecute = false;
             psi.RedirectStandardInput = true;
             psi.RedirectStandardOutput = true;
             psi.EnvironmentVariables["MONO_IOMAP"] = "all";
-            return Process.Start(psi);
+            m_process = Process.Start(psi);
+            m_process.OutputDataReceived += (sender, e) => { if (e.Data != null) { lock (m_lines) { m_lines.Add(e.Data); } } };
+            m_process.BeginOutputReadLine();
+        }
+
+        public void WriteLine(string sLine)
+        {
+            m_process.StandardInput.WriteLine(sLine);
+            m_process.StandardInput.Flush();
+        }
+
+        public int CountLines(string sText)
+        {
+            lock (m_lines)
+            {
+                return m_lines.FindAll(l => l.Contains(sText)).Count;
+            }
+        }
+
+        public void WaitForLine(string sText, int iSeconds)
+        {
+            TestSupport.WaitFor(() => CountLines(sText) > 0, iSeconds, "output \"" + sText + "\"");
+        }
+
+        public void Dispose()
+        {
+            if (!m_process.WaitForExit(5000))
+            {
+                m_process.Kill();
+            }
+            m_process.Dispose();
         }
     }
 }

@@ -19,6 +19,49 @@ namespace ZENVAREL.galnelin.Template.Facade
         protected bool m_bIsUpdateXmlMode = false;
 
         /// <summary>
+        /// Parses one command line string such as 7 "c:\my ems" against the application base
+        /// directory: spaces inside double quotes do not split it.
+        /// </summary>
+        public MFacCommandLine(string sCommandLine) : this(SplitCommandLine(sCommandLine), AppDomain.CurrentDomain.BaseDirectory)
+        {
+        } // MFacCommandLine
+
+        private static string[] SplitCommandLine(string sCommandLine)
+        {
+            var sTokens = new List<string>();
+            string sToken = "";
+            bool bInsideQuotes = false;
+            foreach (char c in sCommandLine)
+            {
+                if (c == '"')
+                {
+                    bInsideQuotes = !bInsideQuotes;
+                }
+                else if (c == ' ' && !bInsideQuotes)
+                {
+                    if (sToken != "")
+                    {
+                        sTokens.Add(sToken);
+                    }
+                    sToken = "";
+                }
+                else
+                {
+                    sToken += c;
+                }
+            }
+            if (bInsideQuotes)
+            {
+                throw new Exception("Odd number of quotes in parameters!");
+            }
+            if (sToken != "")
+            {
+                sTokens.Add(sToken);
+            }
+            return sTokens.ToArray();
+        } // SplitCommandLine
+
+        /// <summary>
         /// Rejoins arguments that were split at spaces inside quotes, then classifies each token. A
         /// later token of the same kind overwrites an earlier one.
         /// </summary>

@@ -38,23 +38,39 @@ namespace ZENVAREL.galnelin.Template.Facade
         /// Reads EmsRoot and StationId from the configuration for all machines and writes them into
         /// the shared start options. Any earlier values there are replaced.
         /// </summary>
-        public MFacManager(string sVersion) : base(LoggingApi.LOG_SYSTEM, "System Manager",
+        public MFacManager(string sVersion) : this(null, null, sVersion)
+        {
+        } // MFacManager
+
+        /// <summary>
+        /// Takes the EMS path and station from the caller (e.g. its command line) instead of the
+        /// configuration, so that the caller and the core work on the same EMS folder.
+        /// </summary>
+        public MFacManager(string sEmsPath, string sStationId, string sVersion) : base(LoggingApi.LOG_SYSTEM, "System Manager",
             LoggingApi.LOG_TYPE_DEFAULT, LoggingApi.LOG_STATE_NORMAL)
         {
-            var sApplicationPath = System.AppDomain.CurrentDomain.BaseDirectory;
-            string sEmsRoot = ConfigurationApi.GetSingleton().GetMachineConfiguration(CfgDefines.MACHINE_ID_ALL).General.EmsRoot;
-            // A relative EmsRoot resolves against the application base directory, so "ems" under
-            // "d:\app\" gives "d:\app\ems".
-            if (System.IO.Path.IsPathRooted(sEmsRoot))
+            if (sEmsPath != null)
             {
-                CfgStartOptions.GetSingleton().EmsPath = sEmsRoot;
+                CfgStartOptions.GetSingleton().EmsPath = sEmsPath;
+                CfgStartOptions.GetSingleton().StationId = sStationId;
             }
             else
             {
-                //combine AppPath with EmsRoot
-                CfgStartOptions.GetSingleton().EmsPath = System.IO.Path.Combine(sApplicationPath, sEmsRoot);
+                var sApplicationPath = System.AppDomain.CurrentDomain.BaseDirectory;
+                string sEmsRoot = ConfigurationApi.GetSingleton().GetMachineConfiguration(CfgDefines.MACHINE_ID_ALL).General.EmsRoot;
+                // A relative EmsRoot resolves against the application base directory, so "ems" under
+                // "d:\app\" gives "d:\app\ems".
+                if (System.IO.Path.IsPathRooted(sEmsRoot))
+                {
+                    CfgStartOptions.GetSingleton().EmsPath = sEmsRoot;
+                }
+                else
+                {
+                    //combine AppPath with EmsRoot
+                    CfgStartOptions.GetSingleton().EmsPath = System.IO.Path.Combine(sApplicationPath, sEmsRoot);
+                }
+                CfgStartOptions.GetSingleton().StationId = ConfigurationApi.GetSingleton().GetMachineConfiguration(CfgDefines.MACHINE_ID_ALL).General.StationId;
             }
-            CfgStartOptions.GetSingleton().StationId = ConfigurationApi.GetSingleton().GetMachineConfiguration(CfgDefines.MACHINE_ID_ALL).General.StationId;
 
 
             m_sEmsPath = CfgStartOptions.GetSingleton().EmsPath;
@@ -130,9 +146,18 @@ namespace ZENVAREL.galnelin.Template.Facade
             m_corSystem.StartThread();
         } // Start
 
+        /// <summary>
+        /// Waits up to 20 s for the threads to end, as FacadeService.Stop does, so that a Start
+        /// right after it does not start the core while the old threads still run.
+        /// </summary>
         public void Stop()
         {
             m_corSystem.StopThread();
+            Timer timer = new Timer(20000);
+            while (!m_corSystem.IsThreadStopped() && !timer.IsTimeout())
+            {
+                System.Threading.Thread.Sleep(100);
+            }
         } // Stop
 
         public bool IsStopped()
@@ -154,6 +179,30 @@ namespace ZENVAREL.galnelin.Template.Facade
         {
             return false;
         } // IsPriorityClassHigh
+
+        /// <summary>
+        /// The general setting XFI_REMOTE_CONTROL_ENABLED of the EMS folder.
+        /// </summary>
+        public bool IsXFiRemoteControlEnabled()
+        {
+            return Zenvarel.Milan.Configuration.CfgConfiguration.GetSingleton(CfgStartOptions.GetSingleton().EmsPath).GetGeneralAttributes()
+                .GetItemValue(Zenvarel.Milan.Configuration.ECfgItemId.gen_bXFiRemoteControlEnabled).GetAsBool();
+        } // IsXFiRemoteControlEnabled
+
+        /// <summary>
+        /// First file that matches the wildcard pattern (e.g. "c:\ems\XFiLog.M1.??????"), or ""
+        /// when there is none or the folder is missing.
+        /// </summary>
+        public string FindFile(string sPathWithWildcards)
+        {
+            string sDirectory = System.IO.Path.GetDirectoryName(sPathWithWildcards);
+            if (!System.IO.Directory.Exists(sDirectory))
+            {
+                return "";
+            }
+            string[] saFiles = System.IO.Directory.GetFiles(sDirectory, System.IO.Path.GetFileName(sPathWithWildcards));
+            return saFiles.Length > 0 ? saFiles[0] : "";
+        } // FindFile
 
         /// <summary>
         /// Each call creates and registers a new listener, and every registered listener receives

@@ -2,13 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.Reflection;
 using System.IO;
 using System.Net.Sockets;
 using System.Threading;
 using System.Runtime.CompilerServices;
 using System.Runtime.ExceptionServices;
 
-using MFacade;
+using ZENVAREL.galnelin.Template.Facade;
+using ZENVAREL.galnelin.Template.ConfigurationApp;
 
 namespace Zenvarel.Ems.X2FiConsoleApp {
     public class FiDefs {
@@ -346,7 +348,7 @@ namespace Zenvarel.Ems.X2FiConsoleApp {
 
         EFiState m_eFiState;
 
-        MFacade.MFacManager m_mFacManager;
+        MFacManager m_mFacManager;
 
         string m_sEnableTestFile;
 
@@ -362,7 +364,7 @@ namespace Zenvarel.Ems.X2FiConsoleApp {
         /// left from an earlier run is not acted on at startup; logging and remote viewer files are
         /// left alone. File.Delete does not fail when the file is absent.
         /// </summary>
-        public FiRemoteControl(MFacade.MFacManager mFacManager, string sEmsPath, string sStationId) {
+        public FiRemoteControl(MFacManager mFacManager, string sEmsPath, string sStationId) {
             m_eFiState = EFiState.EFiState_Startup;
 
             m_sEmsPath = sEmsPath;
@@ -444,7 +446,7 @@ namespace Zenvarel.Ems.X2FiConsoleApp {
             string sFile = m_sRemoteViewerFile + "???.???.???.???.??";
             string sFoundFile;
 
-            sFoundFile = m_mFacManager.findFile(sFile);
+            sFoundFile = m_mFacManager.FindFile(sFile);
 
             if (sFoundFile != "") {
                 string sFileWoPath = Path.GetFileName(sFoundFile);
@@ -512,13 +514,13 @@ namespace Zenvarel.Ems.X2FiConsoleApp {
             }
 
             // find all machine id's
-            string sMachineId = m_mFacManager.getFirstMachineId();
+            string sMachineId = m_mFacManager.GetFirstMachineId();
             // Machine ids are walked until an empty id comes back; only the first machine with a
             // pending log file is served per tick.
             while (sMachineId != "") {
                 // find files with machine id
                 string sFile = m_sEnableTestFile + sMachineId + ".??????";
-                string sFoundFile = m_mFacManager.findFile(sFile);
+                string sFoundFile = m_mFacManager.FindFile(sFile);
 
                 if (sFoundFile != "") {
                     sEnableTestFile = sFoundFile;
@@ -531,7 +533,7 @@ namespace Zenvarel.Ems.X2FiConsoleApp {
                     return (ERemoteCommand.ERemoteCommand_EnableTest);
                 }
 
-                sMachineId = m_mFacManager.getNextMachineId();
+                sMachineId = m_mFacManager.GetNextMachineId();
             }
             
             return (ERemoteCommand.ERemoteCommand_No);
@@ -559,7 +561,7 @@ namespace Zenvarel.Ems.X2FiConsoleApp {
         private static string m_sStationId;
         private static bool m_bIsRemoteViewerActive;
 
-        private static MFacade.MFacManager m_mFacManager;
+        private static MFacManager m_mFacManager;
         
         private static FiRemoteControl m_RemoteController;
 
@@ -571,8 +573,8 @@ namespace Zenvarel.Ems.X2FiConsoleApp {
             } else {
                 // The station id must be a whole number from 0 to 65535, or the conversion throws
                 // before the process is started.
-                MFacade.MFacProcess.init("X2Fi", Convert.ToUInt16(m_sStationId));
-                MFacade.MFacProcess.start();
+                MFacProcess.Init("X2Fi", Convert.ToUInt16(m_sStationId).ToString());
+                MFacProcess.Start();
 
                 // Exceptions from FiMain are swallowed so MFacProcess.stop still runs.
                 try {
@@ -581,7 +583,7 @@ namespace Zenvarel.Ems.X2FiConsoleApp {
                     string traceback = ex.StackTrace;
                 }
 
-                MFacade.MFacProcess.stop();
+                MFacProcess.Stop();
             }
         }
 
@@ -639,12 +641,12 @@ namespace Zenvarel.Ems.X2FiConsoleApp {
                 Console.WriteLine("ERROR: Commandline: Exception while parsing command line: " + e.Message);
                 return (false);
             }
-            if (clCmdLine.isError()) {
-                Console.WriteLine("ERROR: Commandline: " + clCmdLine.getErrorText());
+            if (clCmdLine.IsError()) {
+                Console.WriteLine("ERROR: Commandline: " + clCmdLine.GetErrorText());
                 return (false);
             } else {
-                m_sEmsPath = clCmdLine.getEmsPath();
-                m_sStationId = clCmdLine.getStationId();
+                m_sEmsPath = clCmdLine.GetEmsPath();
+                m_sStationId = clCmdLine.GetStationId();
             }
 
             return (true);
@@ -654,11 +656,11 @@ namespace Zenvarel.Ems.X2FiConsoleApp {
             m_sEmsPath = sEmsPath;
             m_sStationId = sStationId;
 
-            m_mFacManager = new MFacade.MFacManager(m_sEmsPath, m_sStationId, m_bIsRemoteViewerActive, "", "", 0);
+            m_mFacManager = new MFacManager(m_sEmsPath, m_sStationId, ConfigurationApi.GetVersion(Assembly.GetExecutingAssembly().GetName().Version));
             m_RemoteController = new FiRemoteControl(m_mFacManager, m_sEmsPath, m_sStationId);
             // The priority setting comes from the manager, so it is read after the manager exists
             // and applied before the interface starts.
-            if(m_mFacManager.isPriorityClassHigh()) {
+            if(m_mFacManager.IsPriorityClassHigh()) {
                 Process.GetCurrentProcess().PriorityClass = ProcessPriorityClass.High;
             }
 
@@ -666,7 +668,7 @@ namespace Zenvarel.Ems.X2FiConsoleApp {
 
             startupInterface();
 
-            if(!m_mFacManager.isXFiRemoteControlEnabled()) {
+            if(!m_mFacManager.IsXFiRemoteControlEnabled()) {
                 Console.WriteLine("WARNING: XFi Remote Control is disabled");
             }
         
@@ -677,7 +679,7 @@ namespace Zenvarel.Ems.X2FiConsoleApp {
             // interface is stopped.
             do {
                 Thread.Sleep(100);
-                if (m_mFacManager.isXFiRemoteControlEnabled()) {
+                if (m_mFacManager.IsXFiRemoteControlEnabled()) {
                     if (++iWaitTime >= 10) {
                         iWaitTime = 0;
                         timerRemoteController_Tick();
@@ -697,7 +699,7 @@ namespace Zenvarel.Ems.X2FiConsoleApp {
         private static void startupInterface() {
             
             try {
-                m_mFacManager.start();
+                m_mFacManager.Start();
                 m_RemoteController.setFiState(FiRemoteControl.EFiState.EFiState_Started);
             } catch (Exception e) {
                 Console.WriteLine("ERROR: startupInterface: " + e.Message);
@@ -710,7 +712,7 @@ namespace Zenvarel.Ems.X2FiConsoleApp {
         /// </summary>
         private static void shutdownInterface() {
             try {
-                m_mFacManager.stop();
+                m_mFacManager.Stop();
                 m_RemoteController.setFiState(FiRemoteControl.EFiState.EFiState_Stopped);
             } catch (Exception e) {
                 Console.WriteLine("ERROR: shutdownInterface: " + e.Message);
@@ -787,12 +789,12 @@ namespace Zenvarel.Ems.X2FiConsoleApp {
                 }
                 FiDefs.ECfgLayer eLayers = (FiDefs.ECfgLayer)iLayers;
 
-                m_mFacManager.setMachineTestEnabled(sMachineId, (int)eLayers);
-                m_mFacManager.setMachineTestEnabledConf(sMachineId, (int)eLayers);
+                m_mFacManager.SetMachineTestEnabled(sMachineId, (ECfgLayer)(int)eLayers);
+                m_mFacManager.SetMachineTestEnabledConf(sMachineId, (ECfgLayer)(int)eLayers);
 
-                Console.WriteLine("Enable test via remote control file was successfully: " + sEnableTestFile, FiDefs.ESeverity.ESevMessage);
+                Console.WriteLine("Enable test via remote control file was successfully: " + sEnableTestFile);
             } catch (Exception e) {
-                Console.WriteLine("ERROR: while enable test via remote control file: " + sEnableTestFile + "; " + e.Message, FiDefs.ESeverity.ESevError);
+                Console.WriteLine("ERROR: while enable test via remote control file: " + sEnableTestFile + "; " + e.Message);
             }
         }
     }
