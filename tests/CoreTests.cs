@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using Xunit;
@@ -16,17 +15,30 @@ namespace Tests
     public class CoreTests
     {
         /// <summary>
-        /// Synchronizer settings with short times, so that a test sees the machine work within
-        /// seconds.
+        /// One machine entry of the synchronizer settings with short times, so that a test sees
+        /// the machine work within seconds.
         /// </summary>
-        public const string FAST_SETTINGS =
-            "<CfgModel><Machines><CfgModelMachine><MachineId>MachineIdAll</MachineId>" +
-            "<General><StartupWaitTime_sec>1</StartupWaitTime_sec></General>" +
-            "<PerformanceTuning><ComponentTimeSlice_ms>20</ComponentTimeSlice_ms><ComponentTickSolution_ms>100</ComponentTickSolution_ms></PerformanceTuning>" +
-            "<ApplicationTiming><WaitStart_sec>1</WaitStart_sec><PartScanInterval_sec>1</PartScanInterval_sec><PingInterval_sec>1</PingInterval_sec>" +
-            "<PingFailedIndicatorLimit>2</PingFailedIndicatorLimit><SupervisionItemsScanInterval_sec>1</SupervisionItemsScanInterval_sec>" +
-            "<SupervisionItemsKeepAliveTimeout_sec>3</SupervisionItemsKeepAliveTimeout_sec><SupervisionItemsKeepAliveTriggerInterval_sec>1</SupervisionItemsKeepAliveTriggerInterval_sec></ApplicationTiming>" +
-            "</CfgModelMachine></Machines></CfgModel>";
+        static string FastMachine(string sMachineId, string sGeneral, string sMore)
+        {
+            return "<CfgModelMachine><MachineId>" + sMachineId + "</MachineId>" +
+                "<General><StartupWaitTime_sec>1</StartupWaitTime_sec>" + sGeneral + "</General>" +
+                "<PerformanceTuning><ComponentTimeSlice_ms>20</ComponentTimeSlice_ms><ComponentTickSolution_ms>100</ComponentTickSolution_ms></PerformanceTuning>" +
+                "<ApplicationTiming><WaitStart_sec>1</WaitStart_sec><PartScanInterval_sec>1</PartScanInterval_sec><PingInterval_sec>1</PingInterval_sec>" +
+                "<PingFailedIndicatorLimit>2</PingFailedIndicatorLimit><SupervisionItemsScanInterval_sec>1</SupervisionItemsScanInterval_sec>" +
+                "<SupervisionItemsKeepAliveTimeout_sec>3</SupervisionItemsKeepAliveTimeout_sec><SupervisionItemsKeepAliveTriggerInterval_sec>1</SupervisionItemsKeepAliveTriggerInterval_sec></ApplicationTiming>" +
+                sMore + "</CfgModelMachine>";
+        }
+
+        const string RECORDER = "<DataRecorderProperties><Active>true</Active><DataRecorderScanInterval_sec>1</DataRecorderScanInterval_sec>" +
+            "<DataRecorderScanInterval_CC200_CheckIfActive_sec>1</DataRecorderScanInterval_CC200_CheckIfActive_sec><Wait4CSVReadyTime_sec>1</Wait4CSVReadyTime_sec></DataRecorderProperties>";
+
+        /// <summary>
+        /// Settings for every machine of the test EMS folder (see Ems): M2 and M4 record data,
+        /// M3 keeps its part data under the SFTP test folder.
+        /// </summary>
+        public static readonly string FAST_SETTINGS = "<CfgModel><Machines>" + FastMachine("MachineIdAll", "", "") +
+            FastMachine("M2", "", RECORDER) + FastMachine("M3", "<CC300sFtpRoot>" + TransferTests.SFTP_ROOT + "</CC300sFtpRoot>", "") +
+            FastMachine("M4", "", RECORDER) + "</Machines></CfgModel>";
 
         /// <summary>
         /// FAST_SETTINGS on the given EMS folder and station 1, with a daily restart window that
@@ -52,38 +64,51 @@ namespace Tests
                 if (m_sEms == null)
                 {
                     m_sEms = EmsConfigurationTests.CopySampleEms("core");
+                    File.AppendAllText(Path.Combine(m_sEms, "machine.ini"), TransferTests.MACHINES);
+                    File.AppendAllText(Path.Combine(m_sEms, "port.ini"), TransferTests.PORTS);
                 }
                 return m_sEms;
             }
         }
 
-        static CorComponentSystem StartCore()
+        /// <summary>
+        /// Starts the core for the machine of one station of the test EMS folder.
+        /// </summary>
+        public static CorComponentSystem StartCore(string sStationId)
         {
             TestSupport.WriteBeside("SynchronizerConfiguration.xml", FAST_SETTINGS);
             TestSupport.ForgetSynchronizerSettings();
             CfgStartOptions.GetSingleton().EmsPath = Ems;
-            CfgStartOptions.GetSingleton().StationId = "1";
+            CfgStartOptions.GetSingleton().StationId = sStationId;
             CorComponentSystem system = new CorComponentSystem("V1.00.00");
             system.StartThread();
             TestSupport.WaitFor(() => system.IsThreadStarted(), 20, "core started");
             return system;
         }
 
-        static void StopCore(CorComponentSystem system)
+        public static void StopCore(CorComponentSystem system)
         {
             system.StopThread();
             TestSupport.WaitFor(() => system.IsThreadStopped(), 20, "core stopped");
         }
 
+        /// <summary>
+        /// A path in the working folder of machine M1.
+        /// </summary>
         static string Machine(params string[] saParts)
         {
-            return Path.Combine(Path.Combine(m_sEms, "machines", "M1"), Path.Combine(saParts));
+            return MachinePath("M1", Path.Combine(saParts));
+        }
+
+        public static string MachinePath(string sMachineId, string sPath)
+        {
+            return Path.Combine(Ems, "machines", sMachineId, sPath);
         }
 
         [Fact]
         public void KeepsPartDataInStepOverLocalFolders()
         {
-            CorComponentSystem system = StartCore();
+            CorComponentSystem system = StartCore("1");
             try
             {
                 Directory.CreateDirectory(Machine("VISIBLE", "Mould1"));
@@ -113,7 +138,7 @@ namespace Tests
         [Fact]
         public void AliveFileIsWrittenUntilAnItemMissesItsKeepAlive()
         {
-            CorComponentSystem system = StartCore();
+            CorComponentSystem system = StartCore("1");
             try
             {
                 string sAlive = Path.Combine(m_sEms, "SynchronizerAlive.txt");
@@ -137,16 +162,13 @@ namespace Tests
 
         static void Iptables(string sAction)
         {
-            using (Process p = Process.Start(new ProcessStartInfo("iptables", sAction + " OUTPUT -d 127.0.0.9 -p icmp -j DROP") { UseShellExecute = false }))
-            {
-                p.WaitForExit();
-            }
+            TestSupport.Run("iptables", sAction + " OUTPUT -d 127.0.0.9 -p icmp -j DROP", "");
         }
 
         [Fact]
         public void MachineGoesOfflineWithoutPingAndComesBack()
         {
-            CorComponentSystem system = StartCore();
+            CorComponentSystem system = StartCore("1");
             CfgItemValue address = ((CfgPortAttributes)CfgConfiguration.GetSingleton(m_sEms).GetPortDictionary().GetChilds()[0]).GetItemValue(ECfgItemId.ip_address);
             try
             {
@@ -160,7 +182,7 @@ namespace Tests
             }
             finally
             {
-                Iptables("-D");
+                try { Iptables("-D"); } catch (Exception) { }
                 address.SetAsString("127.0.0.1");
                 StopCore(system);
             }
@@ -169,7 +191,7 @@ namespace Tests
         [Fact]
         public void StatusDescribesTheMachineAndTheCoreRestarts()
         {
-            CorComponentSystem system = StartCore();
+            CorComponentSystem system = StartCore("1");
             TestSupport.WaitFor(() => system.GetFirstMachineId() == "M1", 20, "machine started");
             Assert.Equal("", system.GetNextMachineId());
             Assert.Equal("Press 1", system.GetMachineName("M1"));

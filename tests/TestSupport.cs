@@ -84,13 +84,22 @@ namespace Tests
         /// </summary>
         public static void Server(string sScript, string sArg)
         {
-            string sPath = Path.GetFullPath(Path.Combine(BinDir, "..", "..", "..", "servers", sScript));
-            using (Process p = Process.Start(new ProcessStartInfo("bash", "\"" + sPath + "\" " + sArg) { UseShellExecute = false }))
+            Run("bash", "\"" + Path.GetFullPath(Path.Combine(BinDir, "..", "..", "..", "servers", sScript)) + "\" " + sArg, "");
+        }
+
+        /// <summary>
+        /// Runs a command with the given standard input and fails on a non-zero exit.
+        /// </summary>
+        public static void Run(string sCommand, string sArgs, string sInput)
+        {
+            using (Process p = Process.Start(new ProcessStartInfo(sCommand, sArgs) { UseShellExecute = false, RedirectStandardInput = true }))
             {
+                p.StandardInput.Write(sInput);
+                p.StandardInput.Close();
                 p.WaitForExit();
                 if (p.ExitCode != 0)
                 {
-                    throw new Exception(sScript + " " + sArg + " failed: " + p.ExitCode);
+                    throw new Exception(sCommand + " " + sArgs + " failed: " + p.ExitCode);
                 }
             }
         }

@@ -264,10 +264,9 @@ namespace ZENVAREL.galnelin.Template.Parts
 		{
 			#region move to datalogger
 			string sDataRecorderDestination = ConfigurationApi.GetSingleton().GetMachineConfiguration(m_sMachineId).DataRecorderProperties.DestinationPath;
-			// The text after the last backslash is compared case-sensitively with the configured
-			// recorder destination. A folder with no backslash is compared whole, because
-			// LastIndexOf gives -1 and the substring starts at 0.
-			string sRoleFromPath = destinationFolder.Substring(destinationFolder.LastIndexOf('\\') + 1);
+			// The last folder name is compared case-sensitively with the configured recorder
+			// destination.
+			string sRoleFromPath = Path.GetFileName(destinationFolder);
 			if (sRoleFromPath == sDataRecorderDestination)
 			{
 				//F3568 copy from sync to sync\Sync2DataRecorder
