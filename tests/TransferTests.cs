@@ -77,6 +77,14 @@ namespace Tests
         }
 
         [Fact]
+        public void PartDataOverSftp()
+        {
+            TestSupport.Server("sshd.sh", "start");
+            ClearFiles(SFTP_ROOT);
+            KeepsPartDataInStep("3", "M3", SFTP_ROOT, "partdata");
+        }
+
+        [Fact]
         public void DataRecorderFilesOverFtpMoveWhileTheMarkerIsThere()
         {
             TestSupport.Server("vsftpd.sh", "start");
