@@ -84,6 +84,66 @@ namespace Tests
             KeepsPartDataInStep("3", "M3", SFTP_ROOT, "partdata");
         }
 
+        /// <summary>
+        /// The EMI controller stand-in on port 41050 (M4's MACHINE_CONTROL_ON_LOCALHOST_PORT) over
+        /// a new folder; M4's controller folders are created in it.
+        /// </summary>
+        static MonoProgram StartEmiController(out string sRoot)
+        {
+            sRoot = TestSupport.NewDir("emi");
+            Directory.CreateDirectory(Path.Combine(sRoot, EMI_DATA));
+            Directory.CreateDirectory(Path.Combine(sRoot, EMI_RECORDER));
+            MonoProgram controller = new MonoProgram("EmiControllerStub.exe", "41050 " + sRoot + " operator op-Secret1");
+            controller.WaitForLine("listening", 20);
+            return controller;
+        }
+
+        const string EMI_DATA = "var/lib/zenvarel/machinery/data";
+        const string EMI_RECORDER = "var/lib/zenvarel/machinery/kebian/application/control/data/datarecorder";
+        const string RECORDER_ACTIVE = "cc300://imm/cm#//c.DataRecorder1/p.sv_bRecorderActive/v";
+
+        [Fact]
+        public void PartDataOverEmi()
+        {
+            string sRoot;
+            using (MonoProgram controller = StartEmiController(out sRoot))
+            {
+                KeepsPartDataInStep("4", "M4", Path.Combine(sRoot, EMI_DATA), "partdata");
+                controller.m_process.Kill();
+            }
+        }
+
+        [Fact]
+        public void DataRecorderFilesOverEmiMoveWhileTheParameterSaysActive()
+        {
+            string sRoot;
+            using (MonoProgram controller = StartEmiController(out sRoot))
+            {
+                string sRecorder = Path.Combine(sRoot, EMI_RECORDER);
+                File.WriteAllText(Path.Combine(sRoot, "parameters.txt"), RECORDER_ACTIVE + "=false\n");
+                File.WriteAllText(Path.Combine(sRecorder, "rec1.zip"), "zip 1");
+                File.WriteAllText(Path.Combine(sRecorder, "rec2.zip"), "zip 2");
+                CorComponentSystem system = CoreTests.StartCore("4");
+                try
+                {
+                    TestSupport.WaitFor(() => system.GetMachinesStatusOverview().Count == 1 && system.GetMachinesStatusOverview()[0].GetStatusText().StartsWith("Scan"), 20, "machine scanning");
+                    System.Threading.Thread.Sleep(4000);
+                    Assert.True(File.Exists(Path.Combine(sRecorder, "rec1.zip")));
+
+                    File.WriteAllText(Path.Combine(sRoot, "parameters.txt"), RECORDER_ACTIVE + "=true\n");
+                    string sMoved = CoreTests.MachinePath("M4", Path.Combine("DataRecorder", "rec1.zip"));
+                    TestSupport.WaitFor(() => File.Exists(sMoved), 40, "recorder file moved");
+                    Assert.Equal("zip 1", File.ReadAllText(sMoved));
+                    Assert.False(File.Exists(Path.Combine(sRecorder, "rec1.zip")));
+                }
+                finally
+                {
+                    CoreTests.StopCore(system);
+                    controller.m_process.Kill();
+                }
+            }
+        }
+
         [Fact]
         public void DataRecorderFilesOverFtpMoveWhileTheMarkerIsThere()
         {

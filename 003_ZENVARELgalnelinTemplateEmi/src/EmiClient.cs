@@ -779,7 +779,7 @@ namespace ZENVAREL.galnelin.Template.Emi
                 if (LoggingApi.IsServiceErrorEnabled()) { WriteServiceLog(ESeverity.eERROR, "Request string: " + sMessage); }
                 if (LoggingApi.IsServiceErrorEnabled()) { WriteServiceLog(ESeverity.eERROR, "Response string: " + sAnswer); }
 
-                if (LoggingApi.IsServiceErrorEnabled()) { WriteServiceLog(ESeverity.eERROR, "Error while getParameterValuesRequest: " + e.Message); }
+                if (LoggingApi.IsServiceErrorEnabled()) { WriteServiceLog(ESeverity.eERROR, "Error while getParameterPhraseRequest: " + e.Message); }
                 sValue = "";
                 sReason = e.Message;
                 isCommunicationException = true;
@@ -1103,9 +1103,8 @@ namespace ZENVAREL.galnelin.Template.Emi
                     sValue = "";
                     return false;
                 }
-                // A non-empty uri without a longText attribute throws, and the caller reports that
-                // as a communication exception.
-                sValue = context.Attribute("longText").Value;
+                // A non-empty uri without a longText attribute is a parameter without phrase text.
+                sValue = context.Attribute("longText") != null ? context.Attribute("longText").Value : "";
                 return true;
             }
 
