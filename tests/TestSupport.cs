@@ -115,9 +115,17 @@ namespace Tests
         public readonly Process m_process;
         private readonly System.Collections.Generic.List<string> m_lines = new System.Collections.Generic.List<string>();
 
-        public MonoProgram(string sExe, string sArgs)
+        public MonoProgram(string sExe, string sArgs) : this(sExe, sArgs, false)
         {
-            ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + Path.Combine(TestSupport.BinDir, sExe) + "\" " + sArgs);
+        }
+
+        /// <summary>
+        /// With bDisplay the program runs under xvfb-run, for Windows Forms.
+        /// </summary>
+        public MonoProgram(string sExe, string sArgs, bool bDisplay)
+        {
+            string sMono = "mono \"" + Path.Combine(TestSupport.BinDir, sExe) + "\" " + sArgs;
+            ProcessStartInfo psi = bDisplay ? new ProcessStartInfo("xvfb-run", "-a " + sMono) : new ProcessStartInfo("mono", sMono.Substring(5));
             psi.UseShellExecute = false;
             psi.RedirectStandardInput = true;
             psi.RedirectStandardOutput = true;
@@ -144,6 +152,19 @@ namespace Tests
         public void WaitForLine(string sText, int iSeconds)
         {
             TestSupport.WaitFor(() => CountLines(sText) > 0, iSeconds, "output \"" + sText + "\"");
+        }
+
+        /// <summary>
+        /// Waits for the end of the program and of its output.
+        /// </summary>
+        public bool WaitForExit(int iMilliseconds)
+        {
+            if (!m_process.WaitForExit(iMilliseconds))
+            {
+                return false;
+            }
+            m_process.WaitForExit();
+            return true;
         }
 
         public void Dispose()

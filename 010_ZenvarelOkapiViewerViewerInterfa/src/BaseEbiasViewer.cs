@@ -85,8 +85,6 @@ namespace Zenvarel.Okapi.Viewer.ViewerInterface
                         fs.Close();
                     }
 
-                    // When using backup/restore logic set path to PATTDATA in temp dir
-                    modelToView.PathToPartData_Temp = Path.Combine(modelToView.PathToMachineFolder, Path.Combine("PARTS", modelToView.DatasetName));
                     // Copy partdata to Temp directory
                     DirectoryInfo dir = new DirectoryInfo(modelToView.PathToPartData);
                     // The dataset only counts as present when the folder holds a top-level SGM
@@ -99,6 +97,8 @@ namespace Zenvarel.Okapi.Viewer.ViewerInterface
                             && dir.GetDirectories("SGM", SearchOption.TopDirectoryOnly)[0].GetFiles("PARAM.BIN", SearchOption.TopDirectoryOnly).Length > 0
                             && dir.GetDirectories("SGM", SearchOption.TopDirectoryOnly)[0].GetFiles("PARAM.BIN", SearchOption.TopDirectoryOnly)[0].Length > 0)
                     {
+                        // When using backup/restore logic set path to PATTDATA in temp dir
+                        modelToView.PathToPartData_Temp = Path.Combine(modelToView.PathToMachineFolder, Path.Combine("PARTS", modelToView.DatasetName));
                         // The original is removed only after the copy call returns, so a throwing
                         // copy leaves it in place.
                         FileSystem.CopyFromToTransaction(modelToView.PathToPartData, modelToView.PathToPartData_Temp);

@@ -1,0 +1,20 @@
+#!/bin/sh
+# STAND-IN for the external viewer programs that the viewer library (010) starts and that are not
+# here (SV.EXE, ScView.EXE, vncviewer.exe, jre/bin/javaw[.exe], vm_loader.exe, VirtualBox,
+# Virtmould); each of those names is a link to this script. It records its name and arguments in
+# calls.log beside this script and ends. As an offline EBIAS viewer it changes PARAM.BIN of the
+# dataset it opened; as VirtualBox it changes the .partdata files of the folders among its arguments.
+here=$(dirname "$(readlink -f "$0")")
+name=$(basename "$0")
+echo "$name $*" >> "$here/calls.log"
+sleep 1
+case "$name" in
+SV.EXE|ScView.EXE)
+    [ "$1" = EMS ] && shift
+    [ -n "$5" ] && echo "changed by $name" >> "$1/MACHINES/$2/PARTS/$5/SGM/PARAM.BIN" ;;
+VirtualBox)
+    for arg in "$@"; do
+        [ -d "$arg" ] && for file in "$arg"/*.partdata; do echo "changed by $name" >> "$file"; done
+    done ;;
+esac
+exit 0
