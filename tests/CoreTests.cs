@@ -86,10 +86,19 @@ namespace Tests
             return system;
         }
 
+        /// <summary>
+        /// Stops the core and forgets its machines' supervision items, as the end of the program
+        /// does, so that a core started next for another station is not held up by them.
+        /// </summary>
         public static void StopCore(CorComponentSystem system)
         {
+            string sMachineId = system.GetFirstMachineId();
             system.StopThread();
             TestSupport.WaitFor(() => system.IsThreadStopped(), 20, "core stopped");
+            foreach (string sItem in new string[] { "_Sync", "_Visible", "_DataRecorder" })
+            {
+                CorComponentSupervision.GetSingleton().UnregisterSupervisonItem(sMachineId + sItem);
+            }
         }
 
         /// <summary>

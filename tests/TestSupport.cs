@@ -114,6 +114,7 @@ namespace Tests
     {
         public readonly Process m_process;
         private readonly System.Collections.Generic.List<string> m_lines = new System.Collections.Generic.List<string>();
+        private readonly System.Threading.ManualResetEvent m_outputEnded = new System.Threading.ManualResetEvent(false);
 
         public MonoProgram(string sExe, string sArgs) : this(sExe, sArgs, false)
         {
@@ -131,7 +132,18 @@ namespace Tests
             psi.RedirectStandardOutput = true;
             psi.EnvironmentVariables["MONO_IOMAP"] = "all";
             m_process = Process.Start(psi);
-            m_process.OutputDataReceived += (sender, e) => { if (e.Data != null) { lock (m_lines) { m_lines.Add(e.Data); } } };
+            m_process.OutputDataReceived += (sender, e) =>
+            {
+                if (e.Data == null)
+                {
+                    m_outputEnded.Set();
+                    return;
+                }
+                lock (m_lines)
+                {
+                    m_lines.Add(e.Data);
+                }
+            };
             m_process.BeginOutputReadLine();
         }
 
@@ -159,12 +171,7 @@ namespace Tests
         /// </summary>
         public bool WaitForExit(int iMilliseconds)
         {
-            if (!m_process.WaitForExit(iMilliseconds))
-            {
-                return false;
-            }
-            m_process.WaitForExit();
-            return true;
+            return m_process.WaitForExit(iMilliseconds) && m_outputEnded.WaitOne(iMilliseconds);
         }
 
         public void Dispose()

@@ -40,7 +40,9 @@ secure_chroot_dir=/var/run/vsftpd/empty
 xferlog_enable=YES
 vsftpd_log_file=$dir/vsftpd.log
 CFG
-    pkill -f "vsftpd $dir/vsftpd.conf" 2>/dev/null || true
+    pgrep -f "vsftpd $dir/vsftpd.conf" >/dev/null && exit 0
+    # A vsftpd that the package started with Debian's configuration would hold port 21.
+    pkill -x vsftpd 2>/dev/null && sleep 1
     /usr/sbin/vsftpd "$dir/vsftpd.conf"
     for i in $(seq 50); do (exec 3<>/dev/tcp/127.0.0.1/21) 2>/dev/null && exit 0; sleep 0.1; done
     echo "vsftpd did not start" >&2; exit 1
