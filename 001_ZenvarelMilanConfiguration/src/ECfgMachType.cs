@@ -72,19 +72,16 @@ namespace Zenvarel.Milan.Configuration
     /// <summary>Baud rate of a machine port.</summary>
     public enum ECfgBaudrate
     {
-        Undefined = 0
     }
 
     /// <summary>Data bits of a machine port.</summary>
     public enum ECfgDataBits
     {
-        Undefined = 0
     }
 
     /// <summary>Parity of a machine port.</summary>
     public enum ECfgParity
     {
-        Undefined = 0
     }
 
     /// <summary>How part data reach the machine.</summary>
