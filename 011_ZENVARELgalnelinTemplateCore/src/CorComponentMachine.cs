@@ -1166,7 +1166,7 @@ namespace ZENVAREL.galnelin.Template.Core
                                 string sCS = "File " + m_corComponent.m_sCC200DataRecorderActiveFileName + " exist!";
                                 List<PartItem> copyPartItems = null;
                                 // GetCSVItems updates m_eCC200DataRecoderActivityStatus through
-                                // the ref argument. The branches below act on this new value, not
+                                // the out argument. The branches below act on this new value, not
                                 // on the one tested above.
                                 copyPartItems = m_corComponent.m_partsRoleDataRecorderSource.GetCSVItems(out m_corComponent.m_eCC200DataRecoderActivityStatus);
 

@@ -7,8 +7,6 @@ namespace Zenvarel.Okapi.Viewer.Settings
     /// </summary>
     public class ViewerException : Exception
     {
-        private readonly ViewerResponse[] m_responses;
-
         public ViewerException(ViewerResponse[] responses)
             : this(responses, null)
         {
@@ -17,7 +15,6 @@ namespace Zenvarel.Okapi.Viewer.Settings
         public ViewerException(ViewerResponse[] responses, Exception inner)
             : base(string.Join(", ", responses), inner)
         {
-            m_responses = responses;
         }
 
         public ViewerException(ViewerResponse response)
@@ -28,11 +25,6 @@ namespace Zenvarel.Okapi.Viewer.Settings
         public ViewerException(ViewerResponse response, Exception inner)
             : this(new ViewerResponse[] { response }, inner)
         {
-        }
-
-        public ViewerResponse[] Responses
-        {
-            get { return m_responses; }
         }
     }
 }
