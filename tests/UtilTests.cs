@@ -14,24 +14,24 @@ namespace Tests
         {
             string sDir = TestSupport.NewDir("zip");
             string sSrc = Path.Combine(sDir, "src");
-            Directory.CreateDirectory(Path.Combine(sSrc, "sub"));
+            Directory.CreateDirectory(Path.Combine(sSrc, "sub", "deep"));
             File.WriteAllText(Path.Combine(sSrc, "a.txt"), "alpha");
-            File.WriteAllText(Path.Combine(sSrc, "sub", "b.log"), "beta");
+            File.WriteAllText(Path.Combine(sSrc, "sub", "deep", "b.log"), "beta");
 
             string sZip = Path.Combine(sDir, "out", "all.zip");
             ZipHelper.ZipDir(sZip, sSrc, true);
             ZipHelper.UnzipAll(sZip, Path.Combine(sDir, "unzipped"));
             Assert.Equal("alpha", File.ReadAllText(Path.Combine(sDir, "unzipped", "a.txt")));
-            Assert.Equal("beta", File.ReadAllText(Path.Combine(sDir, "unzipped", "sub", "b.log")));
+            Assert.Equal("beta", File.ReadAllText(Path.Combine(sDir, "unzipped", "sub", "deep", "b.log")));
 
             string sOne = Path.Combine(sDir, "one", "b.log");
-            Assert.True(ZipHelper.GetSingleFileFromZip(sZip, "SUB/B.LOG", sOne));
+            Assert.True(ZipHelper.GetSingleFileFromZip(sZip, "SUB/DEEP/B.LOG", sOne));
             Assert.Equal("beta", File.ReadAllText(sOne));
 
             string sFiltered = Path.Combine(sDir, "filtered.zip");
             ZipHelper.ZipDir(sFiltered, sSrc, true, delegate(string sName) { return !sName.EndsWith(".log"); });
             Assert.True(ZipHelper.GetSingleFileFromZip(sFiltered, "a.txt", Path.Combine(sDir, "f", "a.txt")));
-            Assert.False(ZipHelper.GetSingleFileFromZip(sFiltered, "sub/b.log", Path.Combine(sDir, "f", "b.log")));
+            Assert.False(ZipHelper.GetSingleFileFromZip(sFiltered, "sub/deep/b.log", Path.Combine(sDir, "f", "b.log")));
         }
 
         [Fact]

@@ -19,7 +19,7 @@ start)
 listen=YES
 listen_address=127.0.0.1
 listen_port=21
-background=YES
+background=NO
 local_enable=YES
 write_enable=YES
 local_umask=022
@@ -40,14 +40,16 @@ secure_chroot_dir=/var/run/vsftpd/empty
 xferlog_enable=YES
 vsftpd_log_file=$dir/vsftpd.log
 CFG
-    pgrep -f "vsftpd $dir/vsftpd.conf" >/dev/null && exit 0
-    # A vsftpd that the package started with Debian's configuration would hold port 21.
-    pkill -x vsftpd 2>/dev/null && sleep 1
-    /usr/sbin/vsftpd "$dir/vsftpd.conf"
+    [ -f "$dir/vsftpd.pid" ] && kill -0 "$(cat "$dir/vsftpd.pid")" 2>/dev/null && exit 0
+    if (exec 3<>/dev/tcp/127.0.0.1/21) 2>/dev/null; then
+        echo "port 21 is held by a server this script did not start; stop it first" >&2; exit 1
+    fi
+    /usr/sbin/vsftpd "$dir/vsftpd.conf" </dev/null >>"$dir/vsftpd.out" 2>&1 &
+    echo $! > "$dir/vsftpd.pid"
     for i in $(seq 50); do (exec 3<>/dev/tcp/127.0.0.1/21) 2>/dev/null && exit 0; sleep 0.1; done
     echo "vsftpd did not start" >&2; exit 1
     ;;
 stop)
-    pkill -f "vsftpd $dir/vsftpd.conf" 2>/dev/null || true
+    [ -f "$dir/vsftpd.pid" ] && kill "$(cat "$dir/vsftpd.pid")" 2>/dev/null; rm -f "$dir/vsftpd.pid"
     ;;
 esac

@@ -161,7 +161,7 @@ namespace Zenvarel.General.Util.Zip
                     string sFile = string.Empty;
                     // A drive letter in an entry name becomes part of a folder name; for example,
                     // "C:" turns into "C_".
-                    sDir = sDir.Replace(Path.VolumeSeparatorChar.ToString(), "_");
+                    sDir = sDir.Replace(":", "_");
                     if (sDir.StartsWith(Path.DirectorySeparatorChar.ToString()))
                     {
                         sDir = sDir.Substring(1);
