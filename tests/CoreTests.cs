@@ -122,8 +122,7 @@ namespace Tests
             {
                 Directory.CreateDirectory(Machine("VISIBLE", "Mould1"));
                 File.WriteAllText(Machine("VISIBLE", "Mould1", "Mould1.dat"), "set 1");
-                TestSupport.WaitFor(() => File.Exists(Machine("SYNC", "Mould1", "Mould1.dat")), 30, "part set copied to Sync");
-                Assert.Equal("set 1", File.ReadAllText(Machine("SYNC", "Mould1", "Mould1.dat")));
+                TestSupport.WaitForText(Machine("SYNC", "Mould1", "Mould1.dat"), "set 1", 30, "part set copied to Sync");
 
                 File.WriteAllText(Machine("VISIBLE", "Mould1", "Mould1.dat"), "set 2");
                 Directory.SetLastWriteTime(Machine("VISIBLE", "Mould1"), DateTime.Now.AddMinutes(1));

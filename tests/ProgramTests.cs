@@ -29,8 +29,7 @@ namespace Tests
             string sResponse = Path.Combine(sEms, sPrefix + "Response.1");
             File.Delete(sResponse);
             File.WriteAllText(Path.Combine(sEms, sPrefix + "1"), "");
-            TestSupport.WaitFor(() => File.Exists(sResponse), 20, sPrefix + " answered");
-            Assert.Equal("OK", File.ReadAllText(sResponse));
+            TestSupport.WaitForText(sResponse, "OK", 20, sPrefix + " answered");
             Assert.False(File.Exists(Path.Combine(sEms, sPrefix + "1")));
         }
 

@@ -65,6 +65,14 @@ namespace Tests
             }
         }
 
+        /// <summary>
+        /// Waits until the file holds the text, so a file still being written is not read early.
+        /// </summary>
+        public static void WaitForText(string sFile, string sText, int iSeconds, string sWhat)
+        {
+            WaitFor(() => { try { return File.ReadAllText(sFile) == sText; } catch (IOException) { return false; } }, iSeconds, sWhat);
+        }
+
         public static int FreePort()
         {
             System.Net.Sockets.TcpListener l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);

@@ -50,16 +50,14 @@ namespace Tests
                 Directory.CreateDirectory(sVisible);
                 File.WriteAllText(Path.Combine(sVisible, "Mould1." + sExtension), "set 1");
                 string sOnController = Path.Combine(sControllerFolder, "Mould1." + sExtension);
-                TestSupport.WaitFor(() => File.Exists(sOnController), 40, "part set on the controller");
-                Assert.Equal("set 1", File.ReadAllText(sOnController));
+                TestSupport.WaitForText(sOnController, "set 1", 40, "part set on the controller");
 
                 Directory.Delete(sVisible, true);
                 TestSupport.WaitFor(() => !File.Exists(sOnController), 40, "part set deleted on the controller");
 
                 File.WriteAllText(Path.Combine(sControllerFolder, "Stray." + sExtension), "foreign");
                 string sQuarantined = CoreTests.MachinePath(sMachineId, Path.Combine("PARTS", "Stray", "Stray." + sExtension));
-                TestSupport.WaitFor(() => File.Exists(sQuarantined), 40, "stray set in quarantine");
-                Assert.Equal("foreign", File.ReadAllText(sQuarantined));
+                TestSupport.WaitForText(sQuarantined, "foreign", 40, "stray set in quarantine");
                 TestSupport.WaitFor(() => !File.Exists(Path.Combine(sControllerFolder, "Stray." + sExtension)), 40, "stray set removed from the controller");
             }
             finally
@@ -132,8 +130,7 @@ namespace Tests
 
                     File.WriteAllText(Path.Combine(sRoot, "parameters.txt"), RECORDER_ACTIVE + "=true\n");
                     string sMoved = CoreTests.MachinePath("M4", Path.Combine("DataRecorder", "rec1.zip"));
-                    TestSupport.WaitFor(() => File.Exists(sMoved), 40, "recorder file moved");
-                    Assert.Equal("zip 1", File.ReadAllText(sMoved));
+                    TestSupport.WaitForText(sMoved, "zip 1", 40, "recorder file moved");
                     Assert.False(File.Exists(Path.Combine(sRecorder, "rec1.zip")));
                 }
                 finally
@@ -162,7 +159,8 @@ namespace Tests
 
                 File.WriteAllText(Path.Combine(sRecorder, "DataRecorderActive"), "");
                 string sZip = CoreTests.MachinePath("M2", Path.Combine("DataRecorder", "rec1.csv.zip"));
-                TestSupport.WaitFor(() => File.Exists(sZip), 40, "recorder file moved");
+                // The CSV beside the zip is deleted once the zip is complete.
+                TestSupport.WaitFor(() => File.Exists(sZip) && !File.Exists(sZip.Substring(0, sZip.Length - 4)), 40, "recorder file moved");
                 Assert.False(File.Exists(Path.Combine(sRecorder, "rec1.csv")));
                 string sUnzipped = Path.Combine(TestSupport.NewDir("rec"), "rec1.csv");
                 Assert.True(Zenvarel.General.Util.Zip.ZipHelper.GetSingleFileFromZip(sZip, "rec1.csv", sUnzipped));
