@@ -160,7 +160,7 @@ namespace Tests
                 File.WriteAllText(Path.Combine(sRecorder, "DataRecorderActive"), "");
                 string sZip = CoreTests.MachinePath("M2", Path.Combine("DataRecorder", "rec1.csv.zip"));
                 // The CSV beside the zip is deleted once the zip is complete.
-                TestSupport.WaitFor(() => File.Exists(sZip) && !File.Exists(sZip.Substring(0, sZip.Length - 4)), 40, "recorder file moved");
+                TestSupport.WaitFor(() => File.Exists(sZip) && !File.Exists(Path.ChangeExtension(sZip, null)), 40, "recorder file moved");
                 Assert.False(File.Exists(Path.Combine(sRecorder, "rec1.csv")));
                 string sUnzipped = Path.Combine(TestSupport.NewDir("rec"), "rec1.csv");
                 Assert.True(Zenvarel.General.Util.Zip.ZipHelper.GetSingleFileFromZip(sZip, "rec1.csv", sUnzipped));
