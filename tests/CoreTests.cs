@@ -34,9 +34,10 @@ namespace Tests
 
         /// <summary>
         /// Settings for every machine of the test EMS folder (see Ems): M2 and M4 record data,
-        /// M3 keeps its part data under the SFTP test folder.
+        /// M3 keeps its part data under the SFTP test folder. M1 and the supervision start at
+        /// once (WaitStart_sec 0), the others after 1 s.
         /// </summary>
-        public static readonly string FAST_SETTINGS = "<CfgModel><Machines>" + FastMachine("MachineIdAll", "", "") +
+        public static readonly string FAST_SETTINGS = "<CfgModel><Machines>" + FastMachine("MachineIdAll", "", "").Replace("<WaitStart_sec>1<", "<WaitStart_sec>0<") +
             FastMachine("M2", "", RECORDER) + FastMachine("M3", "<CC300sFtpRoot>" + TransferTests.SFTP_ROOT + "</CC300sFtpRoot>", "") +
             FastMachine("M4", "", RECORDER) + "</Machines></CfgModel>";
 

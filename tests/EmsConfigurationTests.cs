@@ -70,6 +70,8 @@ namespace Tests
             gateways.RemoveGateway("EmsServer");
             cfg.GetMachine("M1").GetItemValue(ECfgItemId.DESCRIPTION).SetAsString("Press 1a");
             cfg.GetMachine("M1").GetItemValue(ECfgItemId.MachineControlServiceUserPassword).SetAsString("s3cret");
+            // RFS_PARTS_DIR is bound to two items; a change of the first one is saved.
+            cfg.GetGeneralAttributes().GetItemValue(ECfgItemId.gen_sRFSPartsDir).SetAsString("PARTS2");
 
             string[] saWritten = cfg.WriteIni2File();
             Assert.Contains(Path.Combine(sEms, "gateway.ini"), Array.ConvertAll(saWritten, s => s.Replace('\\', '/')));
@@ -80,6 +82,7 @@ namespace Tests
             cfg.ReadIniFromFile();
             Assert.Equal("Press 1a", cfg.GetMachine("M1").GetItemValue(ECfgItemId.Machine_Name).GetAsString());
             Assert.Equal("s3cret", cfg.GetMachine("M1").GetItemValue(ECfgItemId.MachineControlServiceUserPassword).GetAsString());
+            Assert.Equal("PARTS2", cfg.GetGeneralAttributes().GetItemValue(ECfgItemId.EM_FOLDER_SYNC).GetAsString());
             // The emptied list entry after the last gateway ends the list.
             Assert.Single(gateways.GetChilds());
             Assert.NotNull(gateways.FindGateway("gw2"));

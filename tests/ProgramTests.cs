@@ -51,6 +51,13 @@ namespace Tests
                 Assert.True(x2fi.m_process.WaitForExit(30000));
                 Assert.Equal(1, x2fi.CountLines("Stop E63 Engine for station = 1"));
             }
+            // An EMS folder that does not exist ends the program with an error.
+            using (MonoProgram x2fi = new MonoProgram("X2FiConsoleApp.exe", Path.Combine(TestSupport.BinDir, "no-ems") + " 1"))
+            {
+                Assert.True(x2fi.WaitForExit(30000));
+                Assert.Equal(1, x2fi.CountLines("ERROR: FiMain: "));
+                Assert.Equal(1, x2fi.m_process.ExitCode);
+            }
         }
 
         [Fact]

@@ -92,8 +92,7 @@ namespace Zenvarel.Milan.Configuration
             // 5000 ms = 5 s.
             m_childs.Add(new CfgItemValue(m_tooIniFile, m_sSectionGeneral, "WAIT_TIME_AFTER_COM_SERVER_RESET_MS", "5000", ECfgItemId.gen_iWaitTimeAfterComServerResetMs));
             // RFS_PARTS_DIR is bound again below to gen_sSyncFolder. Both items read the same key
-            // with the same default; on write the later item is written last, so its value ends up
-            // in the file if the two differ.
+            // with the same default; WriteIni writes the one that was changed.
             m_childs.Add(new CfgItemValue(m_tooIniFile, m_sSectionGeneral, "RFS_PARTS_DIR", "PARTS", ECfgItemId.gen_sRFSPartsDir));
             m_childs.Add(new CfgItemValue(m_tooIniFile, m_sSectionGeneral, "ENABLE_SYNCHRONIZER", "0", ECfgItemId.gen_bEnableSynchronizer));
             m_childs.Add(new CfgItemValue(m_tooIniFile, m_sSectionGeneral, "STOP_XFIALIVE_QUEUE_OVERRUN", "1", ECfgItemId.gen_bStopXFIAliveQueueOverrun));
@@ -134,6 +133,12 @@ namespace Zenvarel.Milan.Configuration
         /// </summary>
         internal override void WriteIni()
         {
+            // The later RFS_PARTS_DIR item is written last; unless it was changed itself, it takes
+            // the value of the first one, so a change of either item reaches the file.
+            if (GetItemValue(ECfgItemId.gen_sSyncFolder).GetAsString() == m_tooIniFile.ReadString(m_sSectionGeneral, "RFS_PARTS_DIR", "PARTS"))
+            {
+                GetItemValue(ECfgItemId.gen_sSyncFolder).SetAsString(GetItemValue(ECfgItemId.gen_sRFSPartsDir).GetAsString());
+            }
             base.WriteIni();
         }
 

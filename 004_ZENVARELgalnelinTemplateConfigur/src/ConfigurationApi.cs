@@ -159,9 +159,10 @@ namespace ZENVAREL.galnelin.Template.ConfigurationApp
                 XmlSerializer Serializer = new XmlSerializer(typeof(CfgModel));
                 Serializer.Serialize(writer, m_cfgModel);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                if (LoggingApi.IsServiceErrorEnabled()) WriteServiceLog(ESeverity.Error, "Write xml configuration failed: " + ex.Message);
+                throw;
             }
             finally
             {
@@ -258,7 +259,7 @@ namespace ZENVAREL.galnelin.Template.ConfigurationApp
             oSettings.Indent = true;
             oSettings.OmitXmlDeclaration = true;
             oSettings.NewLineOnAttributes = true;
-            // Unlike WriteConfiguration, serialization errors here propagate to the caller.
+            // As in WriteConfiguration, serialization errors here propagate to the caller.
             XmlWriter writer = XmlWriter.Create(m_sPersistenceLocation, oSettings);
 
             try

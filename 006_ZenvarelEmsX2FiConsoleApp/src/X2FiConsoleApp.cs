@@ -576,11 +576,16 @@ namespace Zenvarel.Ems.X2FiConsoleApp {
                 MFacProcess.Init("X2Fi", Convert.ToUInt16(m_sStationId).ToString());
                 MFacProcess.Start();
 
-                // Exceptions from FiMain are swallowed so MFacProcess.stop still runs.
+                // Exceptions from FiMain are written out and end the process with exit code 1,
+                // after an engine that was already created is stopped; MFacProcess.Stop still runs.
                 try {
                     FiMain(m_sEmsPath, m_sStationId);
                 } catch (Exception ex) {
-                    string traceback = ex.StackTrace;
+                    Console.WriteLine("ERROR: FiMain: " + ex.Message);
+                    Environment.ExitCode = 1;
+                    if (m_mFacManager != null) {
+                        shutdownInterface();
+                    }
                 }
 
                 MFacProcess.Stop();

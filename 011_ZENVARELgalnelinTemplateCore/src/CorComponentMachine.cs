@@ -507,8 +507,8 @@ namespace ZENVAREL.galnelin.Template.Core
 
             public override CorFSMStateBase eventTick()
             {
-                // global component state
-                if (!m_timerStartWaiting.IsTimeout())
+                // global component state: scanning starts once WaitStart_sec has passed
+                if (m_timerStartWaiting.IsTimeout())
                 {
                     if (m_bIsFirstTime)
                     {

@@ -420,7 +420,7 @@ namespace ZENVAREL.galnelin.Template.Core
 
             public override CorFSMStateBase eventTick()
             {
-                if (!m_timerStartWaiting.IsTimeout())
+                if (m_timerStartWaiting.IsTimeout())
                 {
                     return new CorFSMStateScanSupervisionItems(m_corComponent);
                 }

@@ -158,13 +158,16 @@ namespace ZENVAREL.galnelin.Template.Core
 		{
 			// One entry per started machine component, in list order; an empty array when no
 			// machine is enabled.
-			CorStatus[] aObj = new CorStatus[m_listOfMachines.Count];
-			int        i     = 0;
-			foreach (CorComponentMachine obj in m_listOfMachines)
+			lock(m_lockThis)
 			{
-				aObj[i++] = obj.GetCorStatus();
+				CorStatus[] aObj = new CorStatus[m_listOfMachines.Count];
+				int        i     = 0;
+				foreach (CorComponentMachine obj in m_listOfMachines)
+				{
+					aObj[i++] = obj.GetCorStatus();
+				}
+				return aObj;
 			}
-			return aObj;
 		}
 		#endregion
 
@@ -278,8 +281,9 @@ namespace ZENVAREL.galnelin.Template.Core
 				{
 					m_listOfMachines.Remove(obj);
 				}
-				// Supervision is stopped last, after every machine thread.
-				m_corComponentSupervision.StopThread();
+				// Supervision is stopped last, after every machine thread; it does not exist when
+				// the stop came during the startup wait or the model build failed before it.
+				if(m_corComponentSupervision != null)	m_corComponentSupervision.StopThread();
 			}
 		}
 		#endregion
