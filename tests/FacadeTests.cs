@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Xunit;
+using ZENVAREL.galnelin.Template.ConfigurationApp;
 using ZENVAREL.galnelin.Template.Core;
 using ZENVAREL.galnelin.Template.Facade;
 using ZENVAREL.galnelin.Template.Logging;
@@ -37,6 +38,26 @@ namespace Tests
             }
             Assert.Equal("Class CorComponentSystem already stopped.", FacadeService.Stop());
             File.Delete(Path.Combine(TestSupport.BinDir, "SynchronizerPersistence.xml"));
+            TestSupport.ForgetSynchronizerSettings();
+        }
+
+        [Fact]
+        public void CommandLineAndSettingsNameTheEmsFolder()
+        {
+            // The helper path follows the last environment path, wherever it stands.
+            MFacCommandLine commandLine = new MFacCommandLine("7 /tmp/ems");
+            Assert.Equal("7", commandLine.GetStationId());
+            Assert.Equal("/tmp/ems\\", commandLine.GetXFiPath());
+            // A quoted argument without spaces is one literal.
+            commandLine = new MFacCommandLine(new[] { "\"/tmp/ems2\"", "8" }, "/app");
+            Assert.Equal("/tmp/ems2\\", commandLine.GetEmsPath());
+            Assert.Equal("8", commandLine.GetStationId());
+
+            // A quoted EmsRoot of the settings is an absolute path.
+            TestSupport.WriteBeside("SynchronizerConfiguration.xml", CoreTests.RestartWindowSettings("\"" + CoreTests.Ems + "\""));
+            TestSupport.ForgetSynchronizerSettings();
+            new MFacManager("V1.00.00");
+            Assert.Equal(CoreTests.Ems, CfgStartOptions.GetSingleton().EmsPath);
             TestSupport.ForgetSynchronizerSettings();
         }
 

@@ -39,9 +39,10 @@ namespace Tests
         /// <summary>
         /// A part set in Visible reaches the controller folder, is deleted there when removed from
         /// Visible, and a set on the controller that did not come from Visible is fetched into
-        /// quarantine and removed from the controller.
+        /// quarantine and removed from the controller. A given step runs after the first set
+        /// arrived.
         /// </summary>
-        static void KeepsPartDataInStep(string sStation, string sMachineId, string sControllerFolder, string sExtension)
+        static void KeepsPartDataInStep(string sStation, string sMachineId, string sControllerFolder, string sExtension, Action then = null)
         {
             CorComponentSystem system = CoreTests.StartCore(sStation);
             try
@@ -51,6 +52,10 @@ namespace Tests
                 File.WriteAllText(Path.Combine(sVisible, "Mould1." + sExtension), "set 1");
                 string sOnController = Path.Combine(sControllerFolder, "Mould1." + sExtension);
                 TestSupport.WaitForText(sOnController, "set 1", 40, "part set on the controller");
+                if (then != null)
+                {
+                    then();
+                }
 
                 Directory.Delete(sVisible, true);
                 TestSupport.WaitFor(() => !File.Exists(sOnController), 40, "part set deleted on the controller");
@@ -71,7 +76,20 @@ namespace Tests
         {
             TestSupport.Server("vsftpd.sh", "start");
             ClearFiles(FTP_DATA);
-            KeepsPartDataInStep("2", "M2", FTP_DATA, "tt.zip");
+            KeepsPartDataInStep("2", "M2", FTP_DATA, "tt.zip", () =>
+            {
+                // A set with a space in its name reaches quarantine under its allowed name; the
+                // same set once more is a clone: it is removed and the kept set stays as it is.
+                string sSpaced = Path.Combine(FTP_DATA, "Stray 2.tt.zip");
+                string sKept = CoreTests.MachinePath("M2", Path.Combine("PARTS", "Stray_2", "Stray_2.tt.zip"));
+                File.WriteAllText(sSpaced, "foreign 2");
+                TestSupport.WaitForText(sKept, "foreign 2", 40, "set with a space in quarantine");
+                TestSupport.WaitFor(() => !File.Exists(sSpaced), 40, "set with a space removed from the controller");
+                File.WriteAllText(sKept, "edited");
+                File.WriteAllText(sSpaced, "foreign 2");
+                TestSupport.WaitFor(() => !File.Exists(sSpaced) && !Directory.Exists(CoreTests.MachinePath("M2", Path.Combine("Sync2Quarantine", "Stray_2"))), 40, "clone removed");
+                Assert.Equal("edited", File.ReadAllText(sKept));
+            });
         }
 
         [Fact]
@@ -79,7 +97,8 @@ namespace Tests
         {
             TestSupport.Server("sshd.sh", "start");
             ClearFiles(SFTP_ROOT);
-            KeepsPartDataInStep("3", "M3", SFTP_ROOT, "partdata");
+            // Ending the SSH session makes the core open a new one.
+            KeepsPartDataInStep("3", "M3", SFTP_ROOT, "partdata", () => TestSupport.Run("pkill", "-f \"sshd: x2fitest\"", ""));
         }
 
         /// <summary>

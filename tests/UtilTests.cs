@@ -27,6 +27,10 @@ namespace Tests
             string sOne = Path.Combine(sDir, "one", "b.log");
             Assert.True(ZipHelper.GetSingleFileFromZip(sZip, "SUB/DEEP/B.LOG", sOne));
             Assert.Equal("beta", File.ReadAllText(sOne));
+            // A bare name lands in the current folder.
+            Assert.True(ZipHelper.GetSingleFileFromZip(sZip, "a.txt", "zip-bare-a.txt"));
+            Assert.True(File.Exists("zip-bare-a.txt"));
+            File.Delete("zip-bare-a.txt");
 
             string sFiltered = Path.Combine(sDir, "filtered.zip");
             ZipHelper.ZipDir(sFiltered, sSrc, true, delegate(string sName) { return !sName.EndsWith(".log"); });

@@ -364,7 +364,7 @@ public class FacadeService
         {
             long totalBytesOfMemoryUsed = System.Diagnostics.Process.GetCurrentProcess().WorkingSet64;
 
-            if (LoggingApi.IsServiceDebugEnabled()) LoggingApi.WriteServiceLog(ESeverity.SEVERITY_DEBUG, LoggingApi.LOG_SYSTEM, "SystemApi", LoggingApi.LOG_STATE_NORMAL,
+            if (LoggingApi.IsServiceDebugEnabled()) LoggingApi.WriteServiceLog(ESeverity.SEVERITY_DEBUG, LoggingApi.LOG_SYSTEM, "SystemApi", LoggingApi.LOG_TYPE_DEFAULT,
                 LoggingApi.LOG_STATE_NORMAL, "F3707.totalKBytesOfMemoryUsed: " + (totalBytesOfMemoryUsed/1024).ToString() );
 
             // Example: a 200 MB baseline with factor 3 asks for a restart only above 600 MB. The

@@ -78,9 +78,13 @@ namespace ZENVAREL.galnelin.Template.Facade
             {
                 if (!bInsideLiteral)
                 {
-                    // The opening quote is dropped. The literal closes only at a later token that
-                    // ends in a quote.
-                    if (sArg.StartsWith("\""))
+                    // The opening quote is dropped. The literal closes at the token that ends in a
+                    // quote, which may be this one, so "\"c:\ems\"" gives c:\ems.
+                    if (sArg.Length > 1 && sArg.StartsWith("\"") && sArg.EndsWith("\""))
+                    {
+                        sLiterals.Add(sArg.Substring(1, sArg.Length - 2));
+                    }
+                    else if (sArg.StartsWith("\""))
                     {
                         sLiteral = sArg.Substring(1);
                         bInsideLiteral = true;
@@ -215,14 +219,13 @@ namespace ZENVAREL.galnelin.Template.Facade
                         m_sXFiExeSourceName = Path.GetFileNameWithoutExtension(sTempPath);
                     }
                 }
+            }
 
-                // This runs for every token, so the helper path takes the environment path current
-                // at the end of the first token and later path tokens no longer change it. With no
-                // arguments at all it stays "".
-                if (m_sXFiPath == "")
-                {
-                    m_sXFiPath = m_sEmsPath;
-                }
+            // Without an exe token with a directory, the helper path is the final environment
+            // path, also when there are no arguments at all.
+            if (m_sXFiPath == "")
+            {
+                m_sXFiPath = m_sEmsPath;
             }
         }
 

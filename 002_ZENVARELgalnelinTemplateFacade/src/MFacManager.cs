@@ -57,9 +57,9 @@ namespace ZENVAREL.galnelin.Template.Facade
             else
             {
                 var sApplicationPath = System.AppDomain.CurrentDomain.BaseDirectory;
-                string sEmsRoot = ConfigurationApi.GetSingleton().GetMachineConfiguration(CfgDefines.MACHINE_ID_ALL).General.EmsRoot;
-                // A relative EmsRoot resolves against the application base directory, so "ems" under
-                // "d:\app\" gives "d:\app\ems".
+                // Quotes around EmsRoot are dropped first. A relative EmsRoot resolves against the
+                // application base directory, so "ems" under "d:\app\" gives "d:\app\ems".
+                string sEmsRoot = ConfigurationApi.GetSingleton().GetMachineConfiguration(CfgDefines.MACHINE_ID_ALL).General.EmsRoot.Trim('"');
                 if (System.IO.Path.IsPathRooted(sEmsRoot))
                 {
                     CfgStartOptions.GetSingleton().EmsPath = sEmsRoot;
@@ -78,7 +78,7 @@ namespace ZENVAREL.galnelin.Template.Facade
 
             // One quote is stripped from each end and a trailing backslash is ensured, so
             // "\"d:\ems\"" becomes "d:\ems\". Only this copy is cleaned; the start options keep
-            // the raw value.
+            // the value they were given.
             if (m_sEmsPath.EndsWith("\""))
             {
                 // Remove the last character, if a quote

@@ -460,9 +460,9 @@ namespace ZENVAREL.galnelin.Template.Parts
 					if (File.Exists(sVisibleFile2) == true && File.Exists(sRenamedSourceFilePath) == true)
 					{
 						bool bBinaryCompareFailed;
-						if (BinaryCompare(sVisibleFile2, sRenamedFilePath, out bBinaryCompareFailed) == true)
+						if (BinaryCompare(sVisibleFile2, sRenamedSourceFilePath, out bBinaryCompareFailed) == true)
 						{
-							WriteServiceLogStartup(ESeverity.eError, "Off/On Clone detected. Stop moving to quarantine: visible: " + sVisibleFile1 + " sync2Quarantine: " + sRenamedFilePath);
+							WriteServiceLogStartup(ESeverity.eError, "Off/On Clone detected. Stop moving to quarantine: visible: " + sVisibleFile2 + " sync2Quarantine: " + sRenamedSourceFilePath);
 							File.Delete(sRenamedSourceFilePath);
 							File.Delete(sRenamedFilePath);
 							try
@@ -479,7 +479,7 @@ namespace ZENVAREL.galnelin.Template.Parts
 						}
 						else
                         {
-                            if (LoggingApi.IsServiceInfoEnabled()) WriteServiceLog(ESeverity.eInfo, "BinaryCompare(sVisibleFile2, sDestFile) failed: " + sVisibleFile2 + ", " + sRenamedFilePath);
+                            if (LoggingApi.IsServiceInfoEnabled()) WriteServiceLog(ESeverity.eInfo, "BinaryCompare(sVisibleFile2, sSourceFile) failed: " + sVisibleFile2 + ", " + sRenamedSourceFilePath);
 						}
 					}
 				}
@@ -493,7 +493,8 @@ namespace ZENVAREL.galnelin.Template.Parts
 				{
 					Directory.CreateDirectory(sCloneStopper);
 					Directory.CreateDirectory(sCloneStopperDest);
-					string sNewFile = Path.Combine(sRenamedSourceFile, sAllowedName + "." + partItem.GetExtension());
+					// The fresh copy still has its FTP name here; the rename follows in step 1.
+					string sNewFile = sRenamedSourceFilePath;
 					string sLastFile = Path.Combine(sCloneStopperDest, sAllowedName + "." + partItem.GetExtension());
 					if (File.Exists(sLastFile) == true)
 					{

@@ -79,10 +79,8 @@ namespace ZENVAREL.galnelin.Template.Parts
     }
 
     /// <summary>
-    /// Removes the last extension with Path, then cuts as many further characters as "." plus the
-    /// matched extension has. For example, "job.abc.abc" with "abc" gives "job.abc" (7 chars) minus
-    /// 4, which is "job". A shorter remainder throws. Only the file name is lowercased before
-    /// matching.
+    /// Cuts "." plus the matched extension off the file name, so "job.tt.zip" with "tt.zip" gives
+    /// "job". Only the file name is lowercased before matching.
     /// </summary>
     public string GetFileNameWithoutExtension_Zenvarel(string sFile)
     {
@@ -90,7 +88,7 @@ namespace ZENVAREL.galnelin.Template.Parts
       {
         if (sFile.ToLower().EndsWith("." + sExt))
         {
-          string sRet = Path.GetFileNameWithoutExtension(sFile);
+          string sRet = Path.GetFileName(sFile);
           sRet = sRet.Substring(0, sRet.Length - ("." + sExt).Length);
           return sRet;
         }

@@ -37,9 +37,8 @@ namespace ZENVAREL.galnelin.Template.Parts
     protected DateTime m_dateTime;
     protected bool m_bIsFileErasable = false;
     /// <summary>
-    /// The listing constructor never overwrites this, so listings treat a part as erasable only
-    /// when the first 'w' is at index 2. For example, "-rw-r--r--" is erasable and "-r--rw----" is
-    /// not.
+    /// Index of the first 'w' that makes a listed part erasable, from the settings (2 by default:
+    /// "-rw-r--r--" is erasable and "-r--rw----" is not).
     /// </summary>
     protected uint m_uIndexOfWritePermissionFlag = 2;
     protected bool m_bIsSyncLockFile = false;
@@ -62,6 +61,7 @@ namespace ZENVAREL.galnelin.Template.Parts
     public PartDetails(string ftpDetails, bool bIsSyncLockFile)
     {
       m_bIsSyncLockFile = bIsSyncLockFile;
+      m_uIndexOfWritePermissionFlag = ConfigurationApi.GetSingleton().GetMachineConfiguration(CfgDefines.MACHINE_ID_ALL).General.IndexOfWritePermissionFlag;
 
       if (ftpDetails.IndexOf('w') == m_uIndexOfWritePermissionFlag)
       {
@@ -100,9 +100,14 @@ namespace ZENVAREL.galnelin.Template.Parts
 
       try
       {
-        // Recent entries carry a time but no year, so ParseExact assumes the current year. Older
-        // entries carry a year and get midnight, and anything else gets the current time.
+        // Recent entries carry a time but no year, so ParseExact assumes the current year; a date
+        // that then lies ahead (December read in January) is of the year before. Older entries
+        // carry a year and get midnight, and anything else gets the current time.
         m_dateTime = DateTime.ParseExact(sDateTime, "MMM d H:m", System.Globalization.CultureInfo.InvariantCulture.DateTimeFormat);
+        if (m_dateTime > DateTime.Now.AddDays(1))
+        {
+          m_dateTime = m_dateTime.AddYears(-1);
+        }
       }
       catch (FormatException)
       {

@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Net;
-using System.Web;
 
 namespace ZENVAREL.galnelin.Template.Parts
 {
@@ -243,7 +242,7 @@ namespace ZENVAREL.galnelin.Template.Parts
 
         /// <summary>
         /// Uploads one matching file from the folder. When several match, the last one found by
-        /// Directory.GetFiles is used. Errors, including "File not found", are logged and not
+        /// Directory.GetFiles is used. Errors, including "File not found", are logged and
         /// rethrown.
         /// </summary>
         public override bool Copy2FtpServer(string sourceFolder)
@@ -271,9 +270,9 @@ namespace ZENVAREL.galnelin.Template.Parts
                 }
 
 
-                // The name is URL-encoded so characters such as '#' or '?' stay part of the path
-                // and do not end it.
-                string ftpdest = m_sUri + "/" + HttpUtility.UrlEncode(fi.Name);
+                // The name is escaped so characters such as '#' or '?' stay part of the path and
+                // do not end it, and a space stays a space.
+                string ftpdest = m_sUri + "/" + Uri.EscapeDataString(fi.Name);
                 FtpWebRequest request = (FtpWebRequest)WebRequest.Create(new Uri(ftpdest));
                 request.Credentials = new NetworkCredential(m_sUsername, m_sPassword);
                 request.KeepAlive = false;
@@ -300,13 +299,14 @@ namespace ZENVAREL.galnelin.Template.Parts
             catch (Exception ex)
             {
                 if (LoggingApi.IsServiceErrorEnabled()) WriteServiceLog(ESeverity.ERROR, "Copy2FtpServer " + sourceFolder + " on FTP failed: " + Basis.getExceptionDetails(ex));
+                throw;
             }
             return true;
         }
 
         /// <summary>
         /// The local file is created or truncated before the request is sent, so a failed download
-        /// leaves an empty or partial file behind. Errors are logged and not rethrown.
+        /// leaves an empty or partial file behind. Errors are logged and rethrown.
         /// </summary>
         public override void CopyFromFtpServer(string sFileName, string destinationFolder)
         {
@@ -315,7 +315,7 @@ namespace ZENVAREL.galnelin.Template.Parts
                 // FileMode.Create overwrites an existing local file of the same name.
                 using (FileStream writer = new FileStream(Path.Combine(destinationFolder, sFileName), FileMode.Create))
                 {
-                    string ftpdest = m_sUri + "/" + HttpUtility.UrlEncode(sFileName);
+                    string ftpdest = m_sUri + "/" + Uri.EscapeDataString(sFileName);
                     FtpWebRequest reqFTP;
                     reqFTP = (FtpWebRequest)FtpWebRequest.Create(new Uri(ftpdest));
                     reqFTP.Method = WebRequestMethods.Ftp.DownloadFile;
@@ -345,6 +345,7 @@ namespace ZENVAREL.galnelin.Template.Parts
             catch (Exception ex)
             {
                 WriteServiceLogStartup(ESeverity.ERROR, "CopyFromFtpServer " + sFileName + " on FTP failed: " + Basis.getExceptionDetails(ex));
+                throw;
             }
         }
 
@@ -362,7 +363,7 @@ namespace ZENVAREL.galnelin.Template.Parts
         {
             try
             {
-                string ftpdest = m_sUri + "/" + HttpUtility.UrlEncode(sFileName);
+                string ftpdest = m_sUri + "/" + Uri.EscapeDataString(sFileName);
                 FtpWebRequest request = (FtpWebRequest)WebRequest.Create(new Uri(ftpdest));
                 request.Credentials = new NetworkCredential(m_sUsername, m_sPassword);
                 // Closes the control connection after this request, so each delete logs in again.
@@ -395,7 +396,7 @@ namespace ZENVAREL.galnelin.Template.Parts
             DateTime lastModified = DateTime.MinValue;
             try
             {
-                ftpWebRequest = (FtpWebRequest)WebRequest.Create(new Uri(m_sUri + "/" + sFileName));
+                ftpWebRequest = (FtpWebRequest)WebRequest.Create(new Uri(m_sUri + "/" + Uri.EscapeDataString(sFileName)));
                 ftpWebRequest.Method = WebRequestMethods.Ftp.GetDateTimestamp;
                 ftpWebRequest.UseBinary = true;
                 ftpWebRequest.Credentials = new NetworkCredential(m_sUsername, m_sPassword);

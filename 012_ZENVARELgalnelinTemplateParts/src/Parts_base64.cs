@@ -151,9 +151,9 @@ namespace ZENVAREL.galnelin.Template.Parts
                                 if (fileProperties != null)
                                 {
                                     // Skips entries whose Path is "---" or whose time text is
-                                    // shorter than 20 characters, so the fixed Substring offsets
+                                    // shorter than 19 characters, so the fixed Substring offsets
                                     // below stay inside the string.
-                                    if (fileProperties.Path != "---" && fileProperties.LastModifiedTime.Length >= 20)
+                                    if (fileProperties.Path != "---" && fileProperties.LastModifiedTime.Length >= 19)
                                     {
                                         string sFileName = sTemp.Substring(sTemp.LastIndexOf('/') + 1);
                                         bool bWriteAccess = dirProperties.Permissions.Contains("OWNER_WRITE");
@@ -184,7 +184,7 @@ namespace ZENVAREL.galnelin.Template.Parts
 
                                 if (fileProperties != null)
                                 {
-                                    if (fileProperties.Path != "---" && fileProperties.LastModifiedTime.Length >= 20)
+                                    if (fileProperties.Path != "---" && fileProperties.LastModifiedTime.Length >= 19)
                                     {
                                         string sFileName = sTemp.Substring(sTemp.LastIndexOf('/') + 1);
                                         bool bWriteAccess = dirProperties.Permissions.Contains("OWNER_WRITE");

@@ -56,12 +56,15 @@ namespace ZENVAREL.galnelin.Template.Parts
         }
 
         /// <summary>
-        /// Creates and connects a client only when none exists, then returns true. A connect
-        /// failure clears the field and propagates. An existing client is not reconnected here;
-        /// only its IsConnected state is returned until DisconnectSFtpClient replaces it.
+        /// Creates and connects a client when none exists or the kept one has lost its
+        /// connection, then returns true. A connect failure clears the field and propagates.
         /// </summary>
         private bool ConnectSFtpClient()
         {
+            if (m_sftpClient != null && !m_sftpClient.IsConnected)
+            {
+                DisconnectSFtpClient();
+            }
             if (m_sftpClient == null)
             {
                 m_sftpClient = new SftpClient(m_sIPAddress, 22, m_sUsername, m_sPassword);
@@ -76,6 +79,7 @@ namespace ZENVAREL.galnelin.Template.Parts
                 catch (Exception exc)
                 {
                     WriteServiceLogStartup(ESeverity.E_ERROR, "Connect on sFTP failed: " + Basis.getExceptionDetails(exc));
+                    m_sftpClient.Dispose();
                     m_sftpClient = null;
                     throw;          // inform upper methods
                 }
@@ -100,6 +104,7 @@ namespace ZENVAREL.galnelin.Template.Parts
                 catch (Exception exc)
                 {
                     WriteServiceLogStartup(ESeverity.E_ERROR, "Disonnect on sFTP failed: " + Basis.getExceptionDetails(exc));
+                    m_sftpClient.Dispose();
                 }
             }
             // Cleared even when Disconnect or Dispose throws, so the next ConnectSFtpClient always
@@ -109,8 +114,6 @@ namespace ZENVAREL.galnelin.Template.Parts
 
         public override string[] GetPartFiles(out bool bSuccess)
         {
-            // false here means an existing client is not connected. The method then returns an
-            // empty array without listing.
             bSuccess = ConnectSFtpClient();
 
             List<string> lsRet = new List<string>();

@@ -226,7 +226,8 @@ namespace Zenvarel.General.Util.Zip
                 {
                     if (ze.Name.ToLower() == sFileName.ToLower())
                     {
-                        if (!Directory.Exists(Path.GetDirectoryName(sOutputFileName)))
+                        // A bare file name is written to the current folder, which exists.
+                        if (Path.GetDirectoryName(sOutputFileName) != "" && !Directory.Exists(Path.GetDirectoryName(sOutputFileName)))
                         {
                             Directory.CreateDirectory(Path.GetDirectoryName(sOutputFileName));
                         }
