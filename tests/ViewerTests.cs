@@ -52,6 +52,11 @@ namespace Tests
                 tunnelled.CC300_SSH_Username_SET("x2fitest");
                 tunnelled.CC300_SSH_Password_SET("x2fi-Test1");
                 gateway.Machines.Add(tunnelled);
+                Machine refused = NewMachine("V3", ECfgMachType.CFG_MACH_EDUO_CC300_VNC_SC, ECfgDriverType.CFG_DRV_RS232);
+                refused.CC300_SSH_Enabled = true;
+                refused.CC300_SSH_Username_SET("x2fitest");
+                refused.CC300_SSH_Password_SET("wrong");
+                gateway.Machines.Add(refused);
                 gateway.Machines.Add(NewMachine("R1", ECfgMachType.CFG_MACH_EDUO_CC300_SC, ECfgDriverType.CFG_DRV_RS232));
                 gateway.Machines.Add(NewMachine("E1", ECfgMachType.CFG_MACH_EMAC_CC100, ECfgDriverType.CFG_DRV_RS232));
                 Machine teleservice = NewMachine("E2", ECfgMachType.CFG_MACH_EMAC_CC100, ECfgDriverType.CFG_DRV_CEDP);
@@ -107,6 +112,8 @@ namespace Tests
                 Assert.Equal(1, host.CountLines("Finished, changed: False"));
                 Assert.Equal("vncviewer.exe -config " + Path.Combine(Path.GetTempPath(), "config.vnc"), LastCall());
                 Assert.Contains("Host=127.0.0.1", File.ReadAllText(Path.Combine(Path.GetTempPath(), "config.vnc")));
+                // Access level 0 gets the viewer password.
+                Assert.Contains("Password=<VNC_VIEWER_PASSWORD>", File.ReadAllText(Path.Combine(Path.GetTempPath(), "config.vnc")));
             }
             using (MonoProgram host = View("V2", null))
             {
@@ -114,6 +121,10 @@ namespace Tests
                 Assert.Equal(1, host.CountLines("Finished"));
                 // The viewer goes through a local SSH tunnel to the machine.
                 Assert.Matches("Host=127.0.0.1\\s+Port=\\d+", File.ReadAllText(Path.Combine(Path.GetTempPath(), "config.vnc")));
+            }
+            using (MonoProgram host = View("V3", null))
+            {
+                Assert.Equal(1, host.CountLines("Viewer failed: RESPONSE_VIEWER_CONNECTION_REFUSED"));
             }
             using (MonoProgram host = View("R1", null))
             {
@@ -152,6 +163,16 @@ namespace Tests
             }
             Assert.Equal("original\nchanged by SV.EXE\n", File.ReadAllText(Path.Combine(sEbias, "SGM", "PARAM.BIN")));
 
+            // A dataset only looked at is back in its place.
+            string sLooked = Dataset("Mould7", Path.Combine("SGM", "PARAM.BIN"));
+            Environment.SetEnvironmentVariable("VIEWER_READ_ONLY", "1");
+            using (MonoProgram host = View("E1", sLooked))
+            {
+                Assert.Equal(1, host.CountLines("Finished, changed: False"));
+            }
+            Environment.SetEnvironmentVariable("VIEWER_READ_ONLY", null);
+            Assert.Equal("original\n", File.ReadAllText(Path.Combine(sLooked, "SGM", "PARAM.BIN")));
+
             string sEbias32 = Dataset("Mould2", Path.Combine("SGM", "PARAM.BIN"));
             using (MonoProgram host = View("E2", sEbias32))
             {
@@ -160,7 +181,10 @@ namespace Tests
             }
             Assert.Equal("original\nchanged by ScView.EXE\n", File.ReadAllText(Path.Combine(sEbias32, "SGM", "PARAM.BIN")));
 
+            // The VM runs longer than the viewer's start wait; another dataset's file beside the
+            // one viewed is left alone.
             string sVBox = Dataset("Mould3", "Mould3.partdata");
+            File.WriteAllText(Path.Combine(sVBox, "Mould3b.partdata"), "other\n");
             using (MonoProgram host = View("V2", sVBox))
             {
                 Assert.Equal(1, host.CountLines("Viewer: VBoxViewer"));
@@ -168,6 +192,7 @@ namespace Tests
                 Assert.Equal("VirtualBox --startvm CC300-4.10 " + Path.Combine(Dir, "vm", "netdrive", "V2", "1", "data"), LastCall());
             }
             Assert.Equal("original\nchanged by VirtualBox\n", File.ReadAllText(Path.Combine(sVBox, "Mould3.partdata")));
+            Assert.Equal("other\n", File.ReadAllText(Path.Combine(sVBox, "Mould3b.partdata")));
             Assert.True(File.Exists(Path.Combine(Dir, "autoload", "model.deb")));
         }
 

@@ -55,10 +55,13 @@ namespace Zenvarel.Okapi.Viewer.ViewerInterface
                 // Without EnableRaisingEvents the Exited handler below is never called.
                 m_viewerProcess.EnableRaisingEvents = true;
                 m_viewerProcess.Exited += new EventHandler(m_viewerProcess_Exited);
+                // A process that ended before the handler was attached raises no Exited.
+                m_bProcessFinished = m_viewerProcess.HasExited;
 
             }
             catch (System.Exception e)
             {
+                m_innerFinishedTimer.Stop();
                 throw new ViewerException(new ViewerResponse[] { ViewerResponse.RESPONSE_VIEWER_START_FAILED }, e);
             }
 
@@ -122,14 +125,14 @@ namespace Zenvarel.Okapi.Viewer.ViewerInterface
         }
 
         /// <summary>
-        /// The temp copy is written back only when the model is offline and the temp folder's write
-        /// time differs between viewer start and exit.
+        /// Offline, the temp copy is written back in place of the original that Prepare removed,
+        /// whether the viewer changed it or not.
         /// </summary>
         protected override void PostProcessing()
         {
 
-            // handle only if partdata of the machine will be changed
-            if (!modelToView.OnlineViewer && HasChanged())
+            // handle only if partdata of the machine was moved to the temp folder
+            if (!modelToView.OnlineViewer)
             {
                 try
                 {

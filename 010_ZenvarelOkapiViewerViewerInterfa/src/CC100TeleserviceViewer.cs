@@ -47,6 +47,7 @@ namespace Zenvarel.Okapi.Viewer.ViewerInterface
             }
             catch (Exception e)
             {
+                m_innerFinishedTimer.Stop();
                 throw new ViewerException(new ViewerResponse[] { ViewerResponse.RESPONSE_VIEWER_START_FAILED }, e);
             }
 

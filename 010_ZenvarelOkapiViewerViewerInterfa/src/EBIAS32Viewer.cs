@@ -29,7 +29,8 @@ namespace Zenvarel.Okapi.Viewer.ViewerInterface
         {
             // machine id can be null, user name may be null
             int access = modelToView.AccessLevel;
-            string user = modelToView.UserName;
+            // A missing user name is passed as an empty argument, so the dataset stays in its place.
+            string user = modelToView.UserName ?? "\"\"";
             string cwdir = modelToView.EbiasRootDir;
             StringBuilder strbuArgs = new StringBuilder(200);
 

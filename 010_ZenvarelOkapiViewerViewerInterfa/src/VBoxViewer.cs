@@ -366,13 +366,13 @@ namespace Zenvarel.Okapi.Viewer.ViewerInterface
         }
 
         /// <summary>
-        /// Takes the first file in the temp folder whose name starts with DatasetName. If there is
-        /// none, IndexOutOfRangeException is thrown, and it is not wrapped.
+        /// Takes the file DatasetName.partdata in the temp folder, with the case of its name. If
+        /// there is none, IndexOutOfRangeException is thrown, and it is not wrapped.
         /// </summary>
         private string GetFileNameOfCC300Dataset()
         {
             DirectoryInfo dir = new DirectoryInfo(modelToView.PathToPartData_Temp);
-            return dir.GetFiles(modelToView.DatasetName + "*")[0].Name;
+            return dir.GetFiles(modelToView.DatasetName + ".partdata")[0].Name;
         }
 
         /// <summary>
@@ -445,7 +445,8 @@ namespace Zenvarel.Okapi.Viewer.ViewerInterface
 
         /// <summary>
         /// Waits 10 s for the VM to start, then checks every 500 ms. The viewer counts as finished
-        /// once no process named Virtmould exists.
+        /// once no process named Virtmould exists and, when VirtualBox was started directly, once
+        /// VirtualBox has ended.
         /// </summary>
         private void checkViewerFinished()
         {
@@ -456,7 +457,7 @@ namespace Zenvarel.Okapi.Viewer.ViewerInterface
             {
                 // watch count of virtmould instances
                 Thread.Sleep(500);
-                if (Process.GetProcessesByName("Virtmould").Length <= 0)
+                if (Process.GetProcessesByName("Virtmould").Length <= 0 && (ApplicationData.Instance.LocalSetting.VirtMouldVersion != "0" || m_viewerProcess.HasExited))
                     bProcessFinished = true;
             }
         }

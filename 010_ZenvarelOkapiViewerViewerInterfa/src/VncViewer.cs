@@ -62,9 +62,9 @@ namespace Zenvarel.Okapi.Viewer.ViewerInterface
                 int userAccess = modelToView.AccessLevel;
                 string host = GetIP();
                 string passwordString = string.Empty;
-                // Only level 1 gets the viewer password. Every other value, including 0 or an
-                // unknown level, gets the admin password.
-                if (userAccess == 1) // check Viewer password
+                // Levels 2 and 3 get the admin password. Every other value, including 0 or an
+                // unknown level, gets the viewer password.
+                if (userAccess != 2 && userAccess != 3) // check Viewer password
                 {
                     passwordString = "<VNC_VIEWER_PASSWORD>";
                 }
@@ -120,7 +120,7 @@ namespace Zenvarel.Okapi.Viewer.ViewerInterface
                 {
                     // The outer catch wraps this again, so callers see ExLaunchingViewerFailed
                     // with this exception as its inner exception.
-                    throw new ViewerException(new ViewerResponse[] { ViewerResponse.ExClosingViewer }, e);
+                    throw new ViewerException(new ViewerResponse[] { ViewerResponse.FATAL_OPEN_CFG_FILE_FAILED }, e);
                 }
 
                 ViewerLogger.Instance.LogInfo(LogFormat.Message("Start VncViewer with following arguments: ", "StartViewer", ApplicationName(), ApplicationArgs()));

@@ -25,15 +25,14 @@ namespace Zenvarel.Okapi.Viewer.ViewerInterface
         /// </summary>
         static private string ConfigFilePath = Path.Combine(Path.GetTempPath(), "config.vnc");
         /// <summary>
-        /// Chosen once per process, when the class is first used, so every instance in the process
-        /// shares the same local tunnel port.
+        /// Chosen for each viewer when it is created, so two viewers do not share a tunnel port.
         /// </summary>
-        static private int freePort = FreeTcpPort();
+        private int freePort = FreeTcpPort();
         /// <summary>
         /// ForwardedPortLocal takes the bound port as uint. A port from IPEndPoint is 0..65535, so
         /// the conversion cannot overflow.
         /// </summary>
-        static private uint freeLocalPort = Convert.ToUInt32(freePort);
+        private uint freeLocalPort;
 
         /// <summary>
         /// Set from the Exited handler, which runs on a thread pool thread; only the UI timer reads
@@ -50,6 +49,7 @@ namespace Zenvarel.Okapi.Viewer.ViewerInterface
 
         public VncViewerCC300(ViewerModelInformation model) : base(model)
         {
+            freeLocalPort = Convert.ToUInt32(freePort);
         }
 
         protected override bool StartViewer()
@@ -139,6 +139,10 @@ namespace Zenvarel.Okapi.Viewer.ViewerInterface
                 m_viewerProcess.Exited += new EventHandler(m_viewerProcess_Exited);
 
             }
+            catch (Zenvarel.Okapi.Viewer.Settings.ViewerException)
+            {
+                throw;
+            }
             catch (Exception ex)
             {
                 throw new Zenvarel.Okapi.Viewer.Settings.ViewerException(ViewerResponse.FATAL_START_APPLICATION_FAILED, ex);
@@ -206,6 +210,9 @@ namespace Zenvarel.Okapi.Viewer.ViewerInterface
                 catch (Exception e)
                 {
                     ViewerLogger.Instance.LogError(LogFormat.Exception("Prepare", "Error establishing Ssh connection", e.Message, e.StackTrace));
+                    // The viewer does not start without its tunnel, so the connection is released here.
+                    if (sshClient != null) sshClient.Dispose();
+                    throw new ViewerException(new ViewerResponse[] { ViewerResponse.RESPONSE_VIEWER_CONNECTION_REFUSED }, e);
                 }
             }
         }

@@ -16,7 +16,6 @@ namespace Zenvarel.Okapi.Viewer.Settings
         FATAL_VMLOADER_CONFIG_FILE_READ,
         FATAL_VMLOADER_CONFIG_FILE_MISSING,
         FATAL_OPEN_CFG_FILE_FAILED,
-        ExClosingViewer,
         ExLaunchingViewerFailed
     }
 }
