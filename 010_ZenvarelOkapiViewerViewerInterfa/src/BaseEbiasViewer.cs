@@ -56,7 +56,7 @@ namespace Zenvarel.Okapi.Viewer.ViewerInterface
                 m_viewerProcess.EnableRaisingEvents = true;
                 m_viewerProcess.Exited += new EventHandler(m_viewerProcess_Exited);
                 // A process that ended before the handler was attached raises no Exited.
-                m_bProcessFinished = m_viewerProcess.HasExited;
+                if (m_viewerProcess.HasExited) m_bProcessFinished = true;
 
             }
             catch (System.Exception e)
