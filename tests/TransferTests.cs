@@ -87,7 +87,7 @@ namespace Tests
                 TestSupport.WaitFor(() => !File.Exists(sSpaced), 40, "set with a space removed from the controller");
                 File.WriteAllText(sKept, "edited");
                 File.WriteAllText(sSpaced, "foreign 2");
-                TestSupport.WaitFor(() => !File.Exists(sSpaced) && !Directory.Exists(CoreTests.MachinePath("M2", Path.Combine("Sync2Quarantine", "Stray_2"))), 40, "clone removed");
+                TestSupport.WaitFor(() => !File.Exists(sSpaced) && !Directory.Exists(CoreTests.MachinePath("M2", Path.Combine(ZENVAREL.galnelin.Template.ConfigurationApp.CfgDefines.SYNC2_QUARANTINE, "Stray_2"))), 40, "clone removed");
                 Assert.Equal("edited", File.ReadAllText(sKept));
             });
         }

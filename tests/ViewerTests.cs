@@ -166,11 +166,17 @@ namespace Tests
             // A dataset only looked at is back in its place.
             string sLooked = Dataset("Mould7", Path.Combine("SGM", "PARAM.BIN"));
             Environment.SetEnvironmentVariable("VIEWER_READ_ONLY", "1");
-            using (MonoProgram host = View("E1", sLooked))
+            try
             {
-                Assert.Equal(1, host.CountLines("Finished, changed: False"));
+                using (MonoProgram host = View("E1", sLooked))
+                {
+                    Assert.Equal(1, host.CountLines("Finished, changed: False"));
+                }
             }
-            Environment.SetEnvironmentVariable("VIEWER_READ_ONLY", null);
+            finally
+            {
+                Environment.SetEnvironmentVariable("VIEWER_READ_ONLY", null);
+            }
             Assert.Equal("original\n", File.ReadAllText(Path.Combine(sLooked, "SGM", "PARAM.BIN")));
 
             string sEbias32 = Dataset("Mould2", Path.Combine("SGM", "PARAM.BIN"));
